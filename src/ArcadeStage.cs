@@ -213,34 +213,34 @@ public class ArcadeStage : GameStage {
 		return board.WillFullNextMoveUp(curArcadeInfo.moveUpAmount);
     }
 
-    protected override void EnterNormalState(State _from, State _to) {
+    protected override void EnterNormalState(fsm.State _from, fsm.State _to) {
 		base.EnterNormalState(_from, _to);
         scanLineCtrl.PlayScanline();
 
 		TutorialState tutState = Game.GetTutorialState();
 		if (tutState == TutorialState.PrepareGuide) {
-			Game.SetTutorialState(TutorialState.PrepareGuide);
+			Game.SetTutorialState(TutorialState.AllDone);
 		}
     }
-    protected override void UpdateNormalState(State _cur) {
+    protected override void UpdateNormalState(fsm.State _cur) {
 		// Clamped to 1 so the scan line stays at the top while waiting for the board to settle.
 		float ratio = moveUpTimer / curArcadeInfo.moveUpInterval;
 		scanLineCtrl.SetRatio(Mathf.Min(ratio, 1f));
 		scanLineCtrl.UpdateScanlineColor(isEiraFreeze);
     }
 
-    protected override void EnterSpawnUpState(State _from, State _to) {
+    protected override void EnterSpawnUpState(fsm.State _from, fsm.State _to) {
 		base.EnterSpawnUpState(_from, _to);
         scanLineCtrl.FinishScanline();
     }
 
-    protected override void EnterDangerState(State _from, State _to) {
+    protected override void EnterDangerState(fsm.State _from, fsm.State _to) {
 		base.EnterDangerState(_from, _to);
 		GameStageAudioMng.inst.PlayDangerVO();
         scanLineCtrl.PlayScanline();
     }
 
-    protected override void UpdateDangerState(State _cur) {
+    protected override void UpdateDangerState(fsm.State _cur) {
 		float ratio = moveUpTimer / curArcadeInfo.moveUpInterval;
 		scanLineCtrl.SetRatio(Mathf.Min(ratio, 1f));
 		scanLineCtrl.UpdateScanlineColor(isEiraFreeze);

@@ -89,7 +89,7 @@ public class BtnQuestSel : MonoBehaviour {
 			MainMenuStage.inst.ui.questInfoCtrl.InitQuest(_info);
 			
 			if (Game.shouldShowStarterPack()) {
-				MainMenuStage.inst.ShowStarterPackBuy(MainMenuStageUI.PanelType.QuestSel);
+				MainMenuStage.inst.ShowStarterPackBuy(MainMenuStageUI.PanelType.QuestInfo);
 			} else {
 				MainMenuStage.inst.ui.GoTo(MainMenuStageUI.PanelType.QuestInfo);
 			}

@@ -64,7 +64,7 @@ public class CasualProgressCtrl : MonoBehaviour
 		}
 
 		// Timer limits show one decimal place. Step limits show only the integer part.
-		if(levelInfo.tickType == CountType.Timer) {
+		if(levelInfo.tickType == TickType.Time) {
 			txtLimit.text = _timer.ToString("0.0");
 		}
 		else {
@@ -140,7 +140,7 @@ public class CasualProgressCtrl : MonoBehaviour
 		CasualStage stage = GameStage.inst as CasualStage;
 		stage.UpdateFinalScore();
 
-		if(stage.levelInfo.tickType == CountType.Timer) {
+		if(stage.levelInfo.tickType == TickType.Time) {
 			squeezeCounter = Mathf.FloorToInt(stage.levelInfo.limitAmount - stage.levelTimer);
 		}
 		else {

@@ -53,6 +53,7 @@ public class CasualStage : GameStage {
 			startGoalAmount = Game.playerProfile.continueInfo.goalCount;
 			startProgress = Game.playerProfile.continueInfo.curProgress;
 			currentGoalCount = startGoalAmount;
+			SetTotalScore(Game.playerProfile.continueInfo.totalScore);
 		}
 
         base.Awake();
@@ -411,8 +412,8 @@ public class CasualStage : GameStage {
 	private IEnumerator ShowWinPanel_CO() {
 		yield return StartCoroutine(ui.inGameCtrl.ShowWinText());
 		GameStage.inst.ui.tipsCtrl.backToPanel = GameStageUI.PanelType.Win;
-		// The new mode notice appears only for level 5 with unlockedQuest equal to 4.
-		if (Game.playerProfile.unlockedQuest == 4 && levelInfo.levelID == 5) {
+		// The new mode notice appears on the first clear of the fifth quest.
+		if (Game.playerProfile.unlockedQuest == 4 && levelInfo.levelID == 4) {
 			GameStage.inst.ui.tipsCtrl.ShowNewModeNotice();
 		}
 		ui.GoTo(GameStageUI.PanelType.Tips);
@@ -445,14 +446,14 @@ public class CasualStage : GameStage {
 		Metrics.CountQuestResult(blockedTime, totalScore, hero, lv, _win, rating);
 	}
 
-	protected override void EnterNormalState(State _from, State _to) {
+	protected override void EnterNormalState(fsm.State _from, fsm.State _to) {
 		base.EnterNormalState(_from, _to);
 		if (levelInfo.goalType == GoalType.Survival && levelInfo.moveUpInterval > 0f) {
 			scanLineCtrl.PlayScanline();
 		}
 	}
 
-	protected override void UpdateNormalState(State _cur) {
+	protected override void UpdateNormalState(fsm.State _cur) {
 		if (levelInfo.goalType == GoalType.Survival && levelInfo.moveUpInterval > 0f) {
 			float ratio = moveUpTimer / levelInfo.moveUpInterval;
 			scanLineCtrl.SetRatio(Mathf.Min(ratio, 1f));
@@ -460,14 +461,14 @@ public class CasualStage : GameStage {
 		}
 	}
 
-	protected override void EnterSpawnUpState(State _from, State _to) {
+	protected override void EnterSpawnUpState(fsm.State _from, fsm.State _to) {
 		base.EnterSpawnUpState(_from, _to);
 		if (levelInfo.goalType == GoalType.Survival && levelInfo.moveUpInterval > 0f) {
 			scanLineCtrl.FinishScanline();
 		}
 	}
 
-	protected override void EnterDangerState(State _from, State _to) {
+	protected override void EnterDangerState(fsm.State _from, fsm.State _to) {
 		base.EnterDangerState(_from, _to);
 		if (levelInfo.goalType == GoalType.Survival && levelInfo.moveUpInterval > 0f) {
 			GameStageAudioMng.inst.PlayDangerVO();
@@ -475,7 +476,7 @@ public class CasualStage : GameStage {
 		}
 	}
 
-	protected override void UpdateDangerState(State _cur) {
+	protected override void UpdateDangerState(fsm.State _cur) {
 		if (levelInfo.goalType == GoalType.Survival && levelInfo.moveUpInterval > 0f) {
 			float ratio = moveUpTimer / levelInfo.moveUpInterval;
 			scanLineCtrl.SetRatio(Mathf.Min(ratio, 1f));

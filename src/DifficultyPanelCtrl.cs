@@ -140,8 +140,6 @@ public class DifficultyPanelCtrl : MonoBehaviour {
 	}
 
 	private void OnContinue(exUIEvent _event) {
-		// clicked is never reset in this class, so Continue works only once per panel instance,
-		// even after sending the player to buy energy.
 		if(!clicked) {
 			clicked = true;
 			MainMenuStageAudioMng.inst.PlayConfirm();
@@ -149,6 +147,7 @@ public class DifficultyPanelCtrl : MonoBehaviour {
 				MainMenuStageAudioMng.inst.PlayConfirm();
 				MainMenuStage.inst.StartCoroutine(MainMenuStage.inst.EnterGameWithEnergyLose(heartDest));
 			} else {
+				clicked = false;
 				MainMenuStage.inst.ui.buyConfirmCtrl.backToPanel = MainMenuStageUI.PanelType.Difficulty;
 				MainMenuStage.inst.ui.GoTo(MainMenuStageUI.PanelType.BuyConfirm);
 			}

@@ -301,30 +301,30 @@ public class DropItem : Item
         }
     }
 
-    override protected void EnterIdleState(State _from, State _to)
+    override protected void EnterIdleState(fsm.State _from, fsm.State _to)
     {
 
     }
 
-    override protected void ExitIdleState(State _from, State _to)
+    override protected void ExitIdleState(fsm.State _from, fsm.State _to)
     {
 
     }
 
-    override protected void EnterSpawnState(State _from, State _to)
+    override protected void EnterSpawnState(fsm.State _from, fsm.State _to)
     {
         // Starts invisible and drawn above neighbours while it pops in.
         trans.localScale = Vector3.zero;
         SetDepth(1);
     }
 
-    override protected void ExitSpawnState(State _from, State _to)
+    override protected void ExitSpawnState(fsm.State _from, fsm.State _to)
     {
         trans.localScale = initScale;
         SetDepth(0f);
     }
 
-    override protected void UpdateSpawnState(State _state)
+    override protected void UpdateSpawnState(fsm.State _state)
     {
         Board board = GameStage.inst.board;
 
@@ -335,7 +335,7 @@ public class DropItem : Item
         trans.localScale = new Vector3(initScale.x * _spawn, initScale.y * _spawn, 1.0f);
     }
 
-    override protected void EnterBoostState(State _from, State _to)
+    override protected void EnterBoostState(fsm.State _from, fsm.State _to)
     {
         switch (dropItemType)
         {
@@ -356,26 +356,26 @@ public class DropItem : Item
         }
     }
 
-    protected override void ExitBoostState(State _from, State _to)
+    protected override void ExitBoostState(fsm.State _from, fsm.State _to)
     {
         // Resets any squash left mid-curve when boost ends early.
         isSmashing = false;
         trans.localScale = initScale;
     }
 
-    protected override void EnterDisappearState(State _from, State _to)
+    protected override void EnterDisappearState(fsm.State _from, fsm.State _to)
     {
 
     }
 
-    protected override void ExitDisappearState(State _from, State _to)
+    protected override void ExitDisappearState(fsm.State _from, fsm.State _to)
     {
         base.ExitDisappearState(_from, _to);
         // Multiplier is reset so a pooled item reused later scores at 1 unless set again.
         scoreMultiplier = 1f;
     }
 
-    protected override void UpdateDisappearState(State _state)
+    protected override void UpdateDisappearState(fsm.State _state)
     {
         Board board = GameStage.inst.board;
 
@@ -387,9 +387,9 @@ public class DropItem : Item
         trans.localScale = new Vector3(initScale.x * _disappear, initScale.y * _disappear, 1.0f);
     }
 
-    protected override void EnterFalldownState(State _from, State _to)
+    protected override void EnterFalldownState(fsm.State _from, fsm.State _to)
     {
-        base.ExitFalldownState(_from, _to);
+        base.EnterFalldownState(_from, _to);
     }
 
     #endregion Fsm

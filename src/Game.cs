@@ -721,7 +721,7 @@ public class Game : MonoBehaviour
             // reset after-quest rating to -1
             for (int i = 0; i < playerProfile.questRating.Length; i++)
             {
-                if (i >= playerProfile.unlockedQuest)
+                if (i > playerProfile.unlockedQuest)
                 {
                     playerProfile.questRating[i] = -1;
                 }

@@ -56,7 +56,7 @@ public class HeroSelEntry : MonoBehaviour {
 			btnUnlock.activeSelf = true;
 			
 			// ChaosMage has no price and shows the starter-pack unlock text instead.
-			if(heroID==(int)HeroID.ChaosMage){
+			if(heroID==(int)Hero.Eira){
 				price.gameObject.SetActive(false);
 				starterUnlock.enabled = true;
 			}

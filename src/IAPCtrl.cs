@@ -16,6 +16,10 @@ public class IAPCtrl : MonoBehaviour
 	public void Init()
 	{
 		isStoreReady = true;
+		IOSInAppPurchaseManager.instance.addEventListener(IOSInAppPurchaseManager.STORE_KIT_INITIALIZED, OnStoreKitInited);
+		IOSInAppPurchaseManager.instance.addEventListener(IOSInAppPurchaseManager.PRODUCT_BOUGHT, onProductBought);
+		IOSInAppPurchaseManager.instance.addEventListener(IOSInAppPurchaseManager.TRANSACTION_FAILED, onTransactionFailed);
+		IOSInAppPurchaseManager.instance.addEventListener(IOSInAppPurchaseManager.RESTORE_TRANSACTION_FAILED, onRestoreTransactionFailed);
 	}
 	
 	public void PurchaseItem(int _purchaseID)
@@ -265,7 +269,7 @@ public class IAPCtrl : MonoBehaviour
         Debug.Log("get giftpack: " + _purchaseType);
         GiftPack giftPack = Game.GetGiftPack(_purchaseType);
 
-        if (giftPack.buyCurrency == Currency.gold)
+        if (giftPack.buyCurrency == CurrencyType.Gold)
         {
             Game.GainGold(giftPack.buyItemCount);
         }
@@ -274,7 +278,7 @@ public class IAPCtrl : MonoBehaviour
             Game.GainDiamond(giftPack.buyItemCount);
         }
 
-        if (giftPack.freeCurrency == Currency.gold)
+        if (giftPack.freeCurrency == CurrencyType.Gold)
         {
             Game.GainGold(giftPack.freeItemCount);
         }
@@ -287,10 +291,10 @@ public class IAPCtrl : MonoBehaviour
         {
             Game.AddSpellUsageAll(giftPack.freeSpellCount);
         }
-        if (giftPack.giveHero == true && Game.isHeroUnlocked((int)Heroes.SandTiger) == false)
+        if (giftPack.giveHero == true && Game.isHeroUnlocked((int)Hero.Eira) == false)
         {
-            Game.UnlockHero((int)Heroes.SandTiger);
-            Game.SetCurrentHero((int)Heroes.SandTiger);
+            Game.UnlockHero((int)Hero.Eira);
+            Game.SetCurrentHero((int)Hero.Eira);
         }
         Game.playerProfile.gotStarterPack = true;
         Game.SavePlayerProfile();

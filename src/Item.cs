@@ -35,6 +35,12 @@ public class Item : MonoBehaviour
         Breaking,   // 破壊中演出中
     }
 
+    public enum EliminateType
+    {
+        Normal = 1,
+        Force = 2,
+    }
+
     protected Action[] logicStateList = new Action[(int)State.MAX_COUNT];
     protected fsm.State[] visualStateList = new fsm.State[(int)State.MAX_COUNT];
 
@@ -880,6 +886,11 @@ public class Item : MonoBehaviour
     {
         eliminateLevel = _level;
         nextState = State.Eliminate;
+    }
+
+    public void Eliminate(EliminateType _type)
+    {
+        Eliminate((int)_type);
     }
     
     public void Boost()

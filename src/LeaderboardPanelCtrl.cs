@@ -215,7 +215,7 @@ public class LeaderboardPanelCtrl : MonoBehaviour
 	}
 	void OnBack(exUIEvent _event)
 	{
-		MainMenuStage.inst.ui.GoTo(MainMenuStageUI.PanelType.Home);
+		MainMenuStage.inst.ui.GoTo(MainMenuStageUI.PanelType.Prepare);
 	}
 
 	IEnumerator ShowLeaderboardConnecting_CO()

@@ -14,7 +14,7 @@ public class Loading : MonoBehaviour {
 	/// Fades all registered child sprites between clear and opaque white over the given duration.
 	/// The object is activated before a fade-in and deactivated after a fade-out.
 	/// </summary>
-	public IEnumerator Fade(bool _show, float _duration) {
+	public IEnumerator Fade(bool _show, float _duration = 0.3f) {
 		if (colorCtrl == null) {
 			yield break;
 		}

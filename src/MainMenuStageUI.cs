@@ -363,6 +363,7 @@ public class MainMenuStageUI : FSMBase
 		stateDifficulty.to(stateHome, cond_IsHome, fadeDuration);
 		stateDifficulty.to(stateBuyConfirm, cond_IsBuyConfirm, fadeDuration);
 		stateDifficulty.to(stateWarning, cond_IsWarning, fadeDuration);
+		stateDifficulty.to(stateQuestInfo, cond_IsQuestInfo, fadeDuration);
 		
 		// Leaderboard can only go back to Prepare.
 		stateLeaderboard.to(statePrepare, cond_IsPrepare, fadeDuration);

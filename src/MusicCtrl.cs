@@ -243,7 +243,7 @@ public class MusicCtrl : MonoBehaviour
 	}
 
 	// 予約ありで曲の再生を行う関数
-	public void PlayQueued(AudioClip _clip, float _vol, bool _loop)
+	public void PlayQueued(AudioClip _clip, float _vol, bool _loop = false)
 	{
 		playing = true;
 

@@ -743,11 +743,10 @@ public class TutorialCtrl : MonoBehaviour
         }
 
         // This is a linear interpolation by the curve value. For example, from x=0 toward x=100
-        // with Step()=0.25 the result is nextX=25. Step() is called twice per tick, so the curve
-        // advances twice per frame. Calling it once and reusing the value would slow the finger
-        // down.
-        float nextX = startPos.x + (targetPos.x - startPos.x) * fingerCurve.Step();
-        float nextY = startPos.y + (targetPos.y - startPos.y) * fingerCurve.Step();
+        // with a ratio of 0.25 the result is nextX=25. The curve steps once per tick.
+        float ratio = fingerCurve.Step();
+        float nextX = startPos.x + (targetPos.x - startPos.x) * ratio;
+        float nextY = startPos.y + (targetPos.y - startPos.y) * ratio;
 
         finger.transform.localPosition = new Vector3( nextX, nextY, finger.transform.localPosition.z );
     }

@@ -38,6 +38,9 @@ public class UpgradePanelCtrl : MonoBehaviour {
 
 		exUIPanel panel = GetComponent<exUIPanel>();
 		if (panel) {
+			panel.AddEventListener("onStartFadeIn", delegate(exUIEvent _event) {
+				RefreshUpgrades();
+			});
 			panel.AddEventListener("onFadeIn", delegate(exUIEvent _event) {
 				exUIRatioEvent e = _event as exUIRatioEvent;
 				// The panel slides from x -1000 to 0 as the ratio goes from 0 to 1; at ratio 0.5

@@ -79,7 +79,7 @@ public class WarningPanelCtrl : MonoBehaviour {
 
 	void OnBack(exUIEvent _event) {
         // An Invalid target leaves the panel open.
-        if (backToPanel == MainMenuStageUI.PanelType.Invalid) {
+        if (backToPanel == MainMenuStageUI.PanelType.None) {
             Debug.Log("invalid backToPanel.");
             return;
         }
@@ -106,7 +106,7 @@ public class WarningPanelCtrl : MonoBehaviour {
 	}
 	
 	void OnNativeBack() {
-        if (backToPanel == MainMenuStageUI.PanelType.Invalid) {
+        if (backToPanel == MainMenuStageUI.PanelType.None) {
             Debug.Log("invalid backToPanel.");
             return;
         }

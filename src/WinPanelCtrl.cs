@@ -328,7 +328,7 @@ public class WinPanelCtrl : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Bar 1 fills toward rank2Score. If the score passes rank2Score, star 1 lights and bar 2 fills
+	/// Bar 1 fills toward rank2Score. If the score reaches rank2Score, star 1 lights and bar 2 fills
 	/// over the rank2-to-rank3 gap. For example, rank2 5000, rank3 8000 and score 6500 give a bar-2
 	/// ratio of 0.5.
 	/// </summary>
@@ -339,7 +339,7 @@ public class WinPanelCtrl : MonoBehaviour {
 			int rank2Interval = levelInfo.rank3Score - levelInfo.rank2Score;
 			float scoreDiff = playerScore - levelInfo.rank2Score;
 			float barRatio2 = 0.0f;
-			if (playerScore > levelInfo.rank2Score) {
+			if (playerScore >= levelInfo.rank2Score) {
 				LightStarByIndex(transBarIndex);
 				barRatio2 = Mathf.Min(scoreDiff / rank2Interval, 1.0f);
 				scoreBar2.gameObject.SetActive(true);
@@ -350,8 +350,7 @@ public class WinPanelCtrl : MonoBehaviour {
 				goldEarned.gameObject.SetActive(true);
 			}
 		} else if (transBarIndex == 2) {
-			// Bar 2 lights star 2 at rank3Score or above, unlike bar 1, which needs a score
-			// strictly above rank2Score.
+			// Bar 2 lights star 2 at rank3Score or above, as bar 1 does at rank2Score.
 			if (playerScore >= levelInfo.rank3Score) {
 				LightStarByIndex(transBarIndex);
 			}

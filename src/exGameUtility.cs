@@ -89,6 +89,22 @@ public class exGameUtility
         }
     }
 
+    public static T Load<T>(string _name, int _ver) where T : new()
+    {
+        string path = Path.Combine(Application.persistentDataPath, _name + ".bin");
+        if (!File.Exists(path))
+        {
+            return new T();
+        }
+
+        byte[] buffer = Encoding.ASCII.GetBytes(Decrypt(File.ReadAllText(path)));
+        using (MemoryStream stream = new MemoryStream(buffer, 4, buffer.Length - 4))
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            return (T)serializer.Deserialize(stream);
+        }
+    }
+
     public static string Encrypt(string _toEncrypt)
     {
         string firstKey = EncryptByKey("YOUR_32_CHARACTER_AES_KEY_HERE__", keyCode);

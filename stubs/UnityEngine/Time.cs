@@ -1,0 +1,18 @@
+// Stands in for the Unity engine: Time (fixed 1/60 s frames driven by Engine.Frame).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public const float frameLength = 1f / 60f;
+
+        internal static double timeD;
+        internal static float scale = 1f;
+
+        public static float deltaTime { get { return frameLength * scale; } }
+        public static float smoothDeltaTime { get { return frameLength * scale; } }
+        public static float unscaledDeltaTime { get { return frameLength; } }
+        public static float time { get { return (float)timeD; } }
+        public static int frameCount { get; internal set; }
+        public static float timeScale { get { return scale; } set { scale = value < 0f ? 0f : value; } }
+    }
+}
