@@ -99,7 +99,7 @@ public static class Program
 	}
 
 	// GameObject.Find, where a part "name#n" takes the n-th active child of that name.
-	static GameObject Find(string _path)
+	public static GameObject Find(string _path)
 	{
 		if (!_path.Contains("#"))
 			return GameObject.Find(_path);
@@ -145,7 +145,9 @@ public static class Program
 				if (p.gameObject.activeInHierarchy && Shown(p.transform))
 					panels.Add(p.name);
 		Console.WriteLine("panels: " + string.Join(", ", panels));
-		IEnumerable<GameObject> tops = _path == null ? Engine.Roots() : new GameObject[] { GameObject.Find(_path) };
+		IEnumerable<GameObject> tops = _path == null ? Engine.Roots() : new GameObject[] { Find(_path) };
+		if (tops.Contains(null))
+			return;
 		foreach (GameObject top in tops)
 			foreach (exSpriteFont f in top.GetComponentsInChildren<exSpriteFont>())
 				if (f.enabled && f.gameObject.activeInHierarchy && !string.IsNullOrEmpty(f.text) && Shown(f.transform))

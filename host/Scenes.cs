@@ -69,12 +69,17 @@ public static partial class Scenes
 		prepare.heroSelEntry = Scene.Make("/ui/StartGamePanel/heroSelEntry", typeof(exSpriteColorController), typeof(HeroSelEntry)).GetComponent<HeroSelEntry>();
 		prepare.unlockConfirm = Scene.Make("/ui/StartGamePanel/unlockConfirm", typeof(exSpriteColorController), typeof(UnlockConfirm)).GetComponent<UnlockConfirm>();
 		prepare.spellDisplay = Scene.Make("/ui/StartGamePanel/spellDisplay", typeof(exSpriteColorController), typeof(SpellDisplay)).GetComponent<SpellDisplay>();
-		Scene.Make("/ui/StartGamePanel/unlockConfirm/OnConfirm", typeof(exUIButton));
+		Scene.Make("/ui/StartGamePanel/heroSelEntry/starterUnlock", typeof(exSpriteFont)).GetComponent<exSpriteFont>().text = "In the starter pack";
 
 		GoldShopPanelCtrl shop = Panel("/ui/GoldShopPanel", typeof(GoldShopPanelCtrl)).GetComponent<GoldShopPanelCtrl>();
 		List("/ui/GoldShopPanel");
-		shop.shopEntryPrefab = Prefab("shopEntry", () => Entry(typeof(ShopEntry)));
-		shop.freeGoldPrefab = Prefab("freeGold", () => Entry(null));
+		shop.shopEntryPrefab = Prefab("shopEntry", () =>
+		{
+			GameObject go = new GameObject("ShopEntry", typeof(exUIButton), typeof(ShopEntry));
+			go.GetComponent<ShopEntry>().btn = go.GetComponent<exUIButton>();
+			return Entry(go);
+		});
+		shop.freeGoldPrefab = Prefab("freeGold", () => Entry(new GameObject("entry", typeof(exUIButton))));
 
 		QuestSelPanelCtrl questSel = Panel("/ui/QuestSelPanel", typeof(QuestSelPanelCtrl)).GetComponent<QuestSelPanelCtrl>();
 		List("/ui/QuestSelPanel");
@@ -101,6 +106,7 @@ public static partial class Scenes
 		LeaderboardPanelCtrl leaderboard = Panel("/ui/LeaderboardPanel", typeof(LeaderboardPanelCtrl)).GetComponent<LeaderboardPanelCtrl>();
 		List("/ui/LeaderboardPanel");
 		leaderboard.entryPrefab = Prefab("leaderboardEntry", () => Entry(typeof(LeaderboardEntry)));
+		Scene.Make("/ui/LeaderboardPanel/txtConnectionError", typeof(exSpriteFont)).GetComponent<exSpriteFont>().text = "Cannot connect to the leaderboard";
 		UpgradePanelCtrl upgrade = Panel("/ui/UpgradePanel", typeof(UpgradePanelCtrl)).GetComponent<UpgradePanelCtrl>();
 		List("/ui/UpgradePanel");
 		upgrade.upgradeEntryPrefab = Prefab("upgradeEntry", () => Entry(typeof(UpgradeEntry)));
@@ -158,16 +164,17 @@ public static partial class Scenes
 	// A list row: a button with its row script, filled like the scene's rows.
 	static GameObject Entry(Type _script)
 	{
-		GameObject go = new GameObject(_script == null ? "entry" : _script.Name, typeof(exUIButton));
-		go.GetComponent<exUIControl>().height = 100;
-		go.GetComponent<exUIControl>().width = 600;
-		if (_script != null)
-		{
-			go.AddComponent(_script);
-			Scene.Fill(go);
-			Buttons((MonoBehaviour)go.GetComponent(_script), go.transform);
-		}
-		return go;
+		return Entry(new GameObject(_script.Name, typeof(exUIButton), _script));
+	}
+
+	static GameObject Entry(GameObject _go)
+	{
+		_go.GetComponent<exUIControl>().height = 100;
+		_go.GetComponent<exUIControl>().width = 600;
+		Scene.Fill(_go);
+		foreach (MonoBehaviour m in _go.GetComponents<MonoBehaviour>())
+			Buttons(m, _go.transform);
+		return _go;
 	}
 
 	static GameObject Filled(GameObject _go)
