@@ -38,6 +38,7 @@ public static partial class Scenes
 		inGame.goalAnnounce.goalDesc = Font("/inGameUI/InGamePanel/GoalAnnounce/goalDesc", "Level [n]");
 		inGame.spellAnnouncer = Scene.Make("/inGameUI/InGamePanel/SpellAnnouncer", typeof(Animation), typeof(SpellAnnouncer)).GetComponent<SpellAnnouncer>();
 		inGame.bgMng = Scene.Make("/inGameUI/InGamePanel/BackgroundFrame", typeof(BackgroundFrame)).GetComponent<BackgroundFrame>();
+		inGame.winTxt = new exSpriteFont[] { TextFX("/inGameUI/InGamePanel/winTxt", "Clear!") };
 		HeroDisplay hero = Scene.Make("/inGameUI/InGamePanel/Responsive/HeroDisplay", typeof(HeroDisplay)).GetComponent<HeroDisplay>();
 		hero.spells = new SpellBtn[3];
 		for (int i = 0; i < 3; i++)
@@ -55,16 +56,15 @@ public static partial class Scenes
 		{
 			WinPanelCtrl win = Panel("/ui/WinPanel", typeof(WinPanelCtrl)).GetComponent<WinPanelCtrl>();
 			win.title = Font("/ui/WinPanel/title", "Quest [n] cleared");
-			win.remainTitle = Font("/ui/WinPanel/remainTitle", "Left: ");
-			win.stepStr = "steps";
-			win.timeStr = "seconds";
+			win.stepStr = "Moves left";
+			win.timeStr = "Seconds left";
 			win.stars = Sprites("/ui/WinPanel/star", 3);
 			win.starFX = Sprites("/ui/WinPanel/starFX", 3);
 			foreach (exSprite fx in win.starFX)
 				fx.gameObject.AddComponent<exSpriteAnimation>();
 			win.radialLight = Scene.Make("/ui/WinPanel/radialLight", typeof(exSprite), typeof(Animation)).GetComponent<exSprite>();
-			TextFX("/ui/WinPanel/score");
-			TextFX("/ui/WinPanel/goldEarned");
+			TextFX("/ui/WinPanel/score", "");
+			TextFX("/ui/WinPanel/goldEarned", "");
 		}
 		Panel("/ui/LosePanel", _lose);
 		Panel("/ui/BuyPanel", typeof(InGameBuyPanelCtrl));
@@ -160,11 +160,8 @@ public static partial class Scenes
 	// An effect whose clips send _message to it when they end, so it goes back to its pool.
 	static GameObject Animated(GameObject _go, string _message, params string[] _clips)
 	{
-		exSpriteAnimation anim = _go.GetComponent<exSpriteAnimation>();
-		foreach (exSpriteAnimationClip clip in Clips(_clips.Length, null, _message))
-			anim.animations.Add(clip);
-		for (int i = 0; i < _clips.Length; i++)
-			anim.animations[i].name = _clips[i];
+		foreach (string clip in _clips)
+			_go.GetComponent<exSpriteAnimation>().animations.Add(Clips(1, clip, _message)[0]);
 		return Filled(_go);
 	}
 
@@ -194,10 +191,10 @@ public static partial class Scenes
 		return font;
 	}
 
-	// A result number with the pop effect that the panel finds under it.
-	static void TextFX(string _path)
+	// A text with the pop effect that its panel finds under it.
+	static exSpriteFont TextFX(string _path, string _text)
 	{
-		Scene.Make(_path, typeof(exSpriteFont));
 		Scene.Make(_path + "/popFX", typeof(exSprite), typeof(exSpriteAnimation), typeof(exSimpleFX));
+		return Font(_path, _text);
 	}
 }
