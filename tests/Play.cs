@@ -20,7 +20,9 @@ public static class Play
 		Engine.Reset();
 		Engine.log = log.Add;
 		log.Clear();
+		// A new start of the program: these statics keep their first values only once per process.
 		Game.isStartFromHome = true;
+		Game.initPanel = MainMenuStageUI.PanelType.Home;
 		Program.Start();
 		return _dataDir;
 	}
