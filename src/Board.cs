@@ -706,44 +706,13 @@ public class Board : MonoBehaviour
 
     public int GetCoinGridCount()
     {
-        int count = 0;
-        for (int r = 0; r < maxRow_; ++r)
-        {
-            for (int c = 0; c < maxCol_; ++c)
-            {
-                Item owner = gridMng.GetGridInBoard(r, c).owner;
-                if (owner != null && owner.isCoin)
-                {
-                    count++;
-                }
-            }
-        }
-        return count;
+        return CountOwners(owner => owner.isCoin);
     }
 
     public int GetSurvivedCoinGridCount()
     {
-        int count = 0;
-        for (int r = 0; r < maxRow_; ++r)
-        {
-            for (int c = 0; c < maxCol_; ++c)
-            {
-                Item owner = gridMng.GetGridInBoard(r, c).owner;
-                if (owner == null || !owner.isCoin)
-                {
-                    continue;
-                }
-
-                Item.State next = owner.nextState;
-                if (next == Item.State.Exchange || next == Item.State.ArmorbreakAndExchange
-                    || next == Item.State.Disappear || next == Item.State.Snapto || next == Item.State.Dead)
-                {
-                    continue;
-                }
-                count++;
-            }
-        }
-        return count;
+        return CountOwners(owner => owner.isCoin && owner.nextState != Item.State.Exchange && owner.nextState != Item.State.ArmorbreakAndExchange
+            && owner.nextState != Item.State.Disappear && owner.nextState != Item.State.Snapto && owner.nextState != Item.State.Dead);
     }
 
     public int GetEmptyGridCount()
@@ -758,29 +727,23 @@ public class Board : MonoBehaviour
 
     public int GetBlockerGridCount()
     {
-        int count = 0;
-        for (int r = 0; r < maxRow_; ++r)
-        {
-            for (int c = 0; c < maxCol_; ++c)
-            {
-                Item owner = gridMng.GetGridInBoard(r, c).owner;
-                if (owner != null && owner.isBlocker)
-                {
-                    count++;
-                }
-            }
-        }
-        return count;
+        return CountOwners(owner => owner.isBlocker);
     }
 
     public int GetTotalItemGridCount()
+    {
+        return CountOwners(owner => true);
+    }
+
+    private int CountOwners(Predicate<Item> _match)
     {
         int count = 0;
         for (int r = 0; r < maxRow_; ++r)
         {
             for (int c = 0; c < maxCol_; ++c)
             {
-                if (gridMng.GetGridInBoard(r, c).owner != null)
+                Item owner = gridMng.GetGridInBoard(r, c).owner;
+                if (owner != null && _match(owner))
                 {
                     count++;
                 }
