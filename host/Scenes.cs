@@ -69,7 +69,7 @@ public static partial class Scenes
 		prepare.heroSelEntry = Scene.Make("/ui/StartGamePanel/heroSelEntry", typeof(exSpriteColorController), typeof(HeroSelEntry)).GetComponent<HeroSelEntry>();
 		prepare.unlockConfirm = Scene.Make("/ui/StartGamePanel/unlockConfirm", typeof(exSpriteColorController), typeof(UnlockConfirm)).GetComponent<UnlockConfirm>();
 		prepare.spellDisplay = Scene.Make("/ui/StartGamePanel/spellDisplay", typeof(exSpriteColorController), typeof(SpellDisplay)).GetComponent<SpellDisplay>();
-		Scene.Make("/ui/StartGamePanel/heroSelEntry/starterUnlock", typeof(exSpriteFont)).GetComponent<exSpriteFont>().text = "In the starter pack";
+		Font("/ui/StartGamePanel/heroSelEntry/starterUnlock", "In the starter pack");
 
 		GoldShopPanelCtrl shop = Panel("/ui/GoldShopPanel", typeof(GoldShopPanelCtrl)).GetComponent<GoldShopPanelCtrl>();
 		List("/ui/GoldShopPanel");
@@ -106,7 +106,7 @@ public static partial class Scenes
 		LeaderboardPanelCtrl leaderboard = Panel("/ui/LeaderboardPanel", typeof(LeaderboardPanelCtrl)).GetComponent<LeaderboardPanelCtrl>();
 		List("/ui/LeaderboardPanel");
 		leaderboard.entryPrefab = Prefab("leaderboardEntry", () => Entry(typeof(LeaderboardEntry)));
-		Scene.Make("/ui/LeaderboardPanel/txtConnectionError", typeof(exSpriteFont)).GetComponent<exSpriteFont>().text = "Cannot connect to the leaderboard";
+		Font("/ui/LeaderboardPanel/txtConnectionError", "Cannot connect to the leaderboard");
 		UpgradePanelCtrl upgrade = Panel("/ui/UpgradePanel", typeof(UpgradePanelCtrl)).GetComponent<UpgradePanelCtrl>();
 		List("/ui/UpgradePanel");
 		upgrade.upgradeEntryPrefab = Prefab("upgradeEntry", () => Entry(typeof(UpgradeEntry)));
@@ -116,8 +116,8 @@ public static partial class Scenes
 		option.txtBtnStatus = new exSpriteFont[2];
 		for (int i = 0; i < 2; i++)
 		{
-			option.txtBtnTitles[i] = Scene.Make("/ui/OptionPanel/panelBtn/title" + i, typeof(exSpriteFont)).GetComponent<exSpriteFont>();
-			option.txtBtnStatus[i] = Scene.Make("/ui/OptionPanel/panelBtn/status" + i, typeof(exSpriteFont)).GetComponent<exSpriteFont>();
+			option.txtBtnTitles[i] = Font("/ui/OptionPanel/panelBtn/title" + i, "");
+			option.txtBtnStatus[i] = Font("/ui/OptionPanel/panelBtn/status" + i, "");
 		}
 		option.strBtnTitles = new string[] { "Music", "Sound" };
 		option.strStatusOn = "ON ";
