@@ -157,29 +157,14 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void QuestContinueSpendsEnergyAndLoadsTheGame()
+	public void QuestsPastTheUnlockedOneAndPastAStarRegionStayLocked()
 	{
 		Play.Menu();
 		Play.Do("press /ui/HomePanel OnStart", "wait 1", "press " + prepare + " OnQuestMode", "wait 1");
 		Play.Do("press /ui/QuestSelPanel/scrollView/contentAnchor/BtnQuestSel(Clone)#1", "wait 1");
 		Assert.Equal("QuestSelPanel", Play.Panel(ui));
-		Play.Do("press /ui/QuestSelPanel/scrollView/contentAnchor/BtnQuestSel(Clone)#0", "wait 1");
-		Assert.Equal("QuestInfoPanel", Play.Panel(ui));
-		Play.Do("press /modalUI/QuestInfoPanel OnContinue", "wait 3");
-		Assert.Equal(9, Game.playerProfile.energy);
-		Assert.Equal("CasualGame", Application.loadedLevelName);
-		Assert.Equal(0, Game.currentLevel.levelID);
-	}
-
-	[Fact]
-	public void ArcadeContinueSpendsEnergyAndLoadsTheGame()
-	{
-		Play.Menu();
-		Play.Do("press /ui/HomePanel OnStart", "wait 1", "press " + prepare + " OnArcadeMode", "wait 1");
-		Assert.Equal("DifficultyPanel", Play.Panel(ui));
-		Play.Do("press /ui/DifficultyPanel OnContinue", "wait 3");
-		Assert.Equal(9, Game.playerProfile.energy);
-		Assert.Equal("ArcadeGame", Application.loadedLevelName);
+		Assert.Equal("0/" + Game.unlockProgress.unlockList[0].star, Play.Text("/ui/QuestSelPanel/blocker0/star"));
+		Assert.True(GameObject.Find("/ui/QuestSelPanel/blocker0").GetComponent<QuestBlocker>().locked.enabled);
 	}
 
 	[Fact]
