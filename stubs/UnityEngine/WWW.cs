@@ -30,13 +30,16 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
+            // Requests go to the host named by the setting GAME_WWW_HOST, this machine by default:
+            // no run calls the fixed address a script names.
+            Uri target = new UriBuilder(url) { Host = Environment.GetEnvironmentVariable("GAME_WWW_HOST") ?? "127.0.0.1" }.Uri;
             Task.Run(async () =>
             {
                 try
                 {
                     HttpResponseMessage response = form == null
-                        ? await client.GetAsync(url)
-                        : await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
+                        ? await client.GetAsync(target)
+                        : await client.PostAsync(target, new FormUrlEncodedContent(form.fields));
                     data = await response.Content.ReadAsByteArrayAsync();
                     if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
