@@ -291,16 +291,7 @@ public class Board : MonoBehaviour
                     continue;
                 }
 
-                Item item = CreateItem(info);
-                if (item == null)
-                {
-                    continue;
-                }
-
-                Place(grid, item);
-                item.Idle();
-                grid.lastOwner = item;
-                grid.dirty = false;
+                PlaceStill(grid, info);
             }
         }
     }
@@ -329,16 +320,7 @@ public class Board : MonoBehaviour
                     info = RandomGridInfo();
                 }
 
-                Item item = CreateItem(info);
-                if (item == null)
-                {
-                    continue;
-                }
-
-                Place(grid, item);
-                item.Idle();
-                grid.lastOwner = item;
-                grid.dirty = false;
+                PlaceStill(grid, info);
             }
         }
     }
@@ -1481,6 +1463,23 @@ public class Board : MonoBehaviour
     /// Puts a new item in the cell: an owner still in play disappears, the item takes the cell
     /// over and is registered. The caller then starts it (Spawn, Idle or MoveupTo).
     /// </summary>
+    /// <summary>
+    /// Places an item of the starting layout, already settled, so its cell starts clean.
+    /// </summary>
+    private void PlaceStill(Grid _grid, BoardPattern.GridInfo _info)
+    {
+        Item item = CreateItem(_info);
+        if (item == null)
+        {
+            return;
+        }
+
+        Place(_grid, item);
+        item.Idle();
+        _grid.lastOwner = item;
+        _grid.dirty = false;
+    }
+
     private void Place(Grid _grid, Item _item)
     {
         Item owner = _grid.owner;
