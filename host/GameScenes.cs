@@ -47,7 +47,8 @@ public static partial class Scenes
 		levelUp.speedlines = new ParticleSystem[2];
 		for (int i = 0; i < 2; i++)
 			levelUp.speedlines[i] = Scene.Make("/inGameUI/LevelUpCtrl/speedline" + i, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-		Scene.Make("/inGameUI/DangerCtrl", typeof(DangerCtrl));
+		levelUp.txtLevelUp = Font("/inGameUI/LevelUpCtrl/txtLevelUp", "Level up!");
+		Scene.Make("/inGameUI/DangerCtrl", typeof(DangerCtrl)).GetComponent<DangerCtrl>().text = Font("/inGameUI/DangerCtrl/text", "Danger!");
 		Scene.Make("/inGameUI/FreezeCtrl", typeof(FreezeCtrl));
 		Scene.Make("/inGameUI/ProgressCtrl", _progress);
 
@@ -62,6 +63,7 @@ public static partial class Scenes
 			win.starFX = Sprites("/ui/WinPanel/starFX", 3);
 			foreach (exSprite fx in win.starFX)
 				fx.gameObject.AddComponent<exSpriteAnimation>();
+			win.btns = new exUIButton[] { Scene.Make("/ui/WinPanel/OnRestart", typeof(exUIButton)).GetComponent<exUIButton>(), Scene.Make("/ui/WinPanel/OnContinue", typeof(exUIButton)).GetComponent<exUIButton>() };
 			win.radialLight = Scene.Make("/ui/WinPanel/radialLight", typeof(exSprite), typeof(Animation)).GetComponent<exSprite>();
 			TextFX("/ui/WinPanel/score", "");
 			TextFX("/ui/WinPanel/goldEarned", "");
@@ -142,6 +144,7 @@ public static partial class Scenes
 	{
 		GameObject go = new GameObject(_type.Name, _type);
 		((Item)go.GetComponent(_type)).type = _type == typeof(Coin) ? ItemType.Coin : _type == typeof(Blocker) ? ItemType.Blocker : ItemType.DropItem;
+		((Item)go.GetComponent(_type)).draggable = _type != typeof(Blocker);
 		foreach (string part in _parts)
 			Part(go, part, part.EndsWith("Anim") ? typeof(exSpriteAnimation) : typeof(exSprite));
 		foreach (string part in new string[] { "armor", "ice", "highlight" })

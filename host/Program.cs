@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -74,28 +73,32 @@ public static class Program
 		}
 	}
 
+	// A tap on the button at _path, or on the button the scene bound to the handler of the script
+	// at _path; refused, on one line, when a player could not tap it.
 	static void Press(string _path, string _handler)
 	{
 		GameObject go = Find(_path);
 		if (go == null)
 			throw new Exception("nothing at " + _path);
-		if (_handler == null)
-		{
-			go.GetComponent<exUIControl>().Press();
-			return;
-		}
-		if (!exUIMng.inst.enabled)
-			return;
-		foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
-		{
-			MethodInfo h = Scene.Handler(m.GetType(), _handler);
-			if (h != null)
-			{
-				h.Invoke(m, new object[] { new exUIEvent() });
-				return;
-			}
-		}
-		throw new Exception("no " + _handler + " at " + _path);
+		exUIControl button = _handler == null ? go.GetComponent<exUIButton>() : null;
+		string evt = "onClick";
+		if (_handler != null)
+			foreach (GameObject root in Engine.Roots())
+				foreach (Binding b in root.GetComponentsInChildren<Binding>(true))
+					if (b.target.gameObject == go && b.handler == _handler)
+					{
+						button = b.GetComponent<exUIControl>();
+						evt = b.evt;
+					}
+		if (button == null)
+			throw new Exception("no " + (_handler ?? "button") + " at " + _path);
+		string why = !exUIMng.inst.enabled ? "UI input is off" : !button.activeInHierarchy ? "inactive" : !Shown(button.transform) ? "out of view" : null;
+		if (why != null)
+			Console.WriteLine("not pressed (" + why + "): " + PathOf(button.transform));
+		else if (evt == "onClick")
+			button.Press();
+		else
+			button.Send(evt, new exUIEvent());
 	}
 
 	// GameObject.Find, where a part "name#n" takes the n-th active child of that name.

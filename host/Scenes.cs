@@ -2,6 +2,7 @@
 // game looks up, adds the components, sets what the game reads from the scene, and lets
 // Scene.Fill do the rest.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
@@ -40,6 +41,8 @@ public static partial class Scenes
 		GameObject go = Scene.Make("/Splash", typeof(SplashStage));
 		Scene.Fill(go);
 		SplashStage splash = go.GetComponent<SplashStage>();
+		Font("/Splash/recoverPanel/title", "Unfinished game");
+		Font("/Splash/recoverPanel/content", "Go on with your last game?");
 		Buttons(splash, splash.recoverPanel.transform);
 	}
 
@@ -77,6 +80,7 @@ public static partial class Scenes
 		{
 			GameObject go = new GameObject("ShopEntry", typeof(exUIButton), typeof(ShopEntry));
 			go.GetComponent<ShopEntry>().btn = go.GetComponent<exUIButton>();
+			go.GetComponent<ShopEntry>().currencyTxt = "$";
 			return Entry(go);
 		});
 		shop.freeGoldPrefab = Prefab("freeGold", () => Entry(new GameObject("entry", typeof(exUIButton))));
@@ -92,7 +96,7 @@ public static partial class Scenes
 		});
 		questSel.locRoot = Scene.Make("/ui/QuestSelPanel/locRoot").transform;
 		for (int i = 1; i <= 12; i++)
-			Scene.Make("/ui/QuestSelPanel/locRoot/" + i.ToString("000"), typeof(exSprite)).transform.localPosition = new Vector3(0, i * 150, 0);
+			Scene.Make("/ui/QuestSelPanel/locRoot/" + i.ToString("000"), typeof(exSprite)).transform.localPosition = new Vector3(0, i * 120, 0);
 		questSel.blockers = new QuestBlocker[2];
 		for (int i = 0; i < 2; i++)
 		{
@@ -136,6 +140,7 @@ public static partial class Scenes
 		warning.strContent = new string[] { "You need more [n]. Visit the shop?", "Version [n] is out.", "Go on with your last game?" };
 		warning.strBtnTxt = new string[] { "Shop", "Update", "Continue" };
 		warning.strCurrency = new string[] { "gold", "diamonds" };
+		warning.txtBtn = Font("/modalUI/WarningPanel/txtBtn", "Shop");
 		Panel("/modalUI/GiftBuyPanel", typeof(GiftBuyPanelCtrl));
 		Panel("/modalUI/GiftGotPanel", typeof(GiftBuyPanelCtrl)).GetComponent<GiftBuyPanelCtrl>().isBuyPanel = false;
 
@@ -208,20 +213,31 @@ public static partial class Scenes
 		return sprites;
 	}
 
+	// The script fields that hold a handler's button (src shows, hides or locks them).
+	static readonly Dictionary<string, string> buttonFields = new Dictionary<string, string> {
+		{ "OnRollLeft", "btnLeft" }, { "OnRollRight", "btnRight" }, { "OnUnlock", "btnUnlock" },
+		{ "OnStarterPackBuy", "btnStarterPack" }, { "OnIgnoreUpdate", "btnIgnore" }, { "OnShare", "btnShare" } };
+
 	// The buttons the scene bound to a script's handlers (void OnX(exUIEvent)): a script on a
-	// button takes its own button's events, any other gets a child button per handler.
+	// button takes its own button's events, any other the button its field holds, else a child
+	// button per handler.
 	static void Buttons(MonoBehaviour _target, Transform _under)
 	{
 		if (_target.GetType().Assembly != typeof(Game).Assembly)
 			return;
-		bool own = _target.GetComponent<exUIControl>() != null;
+		bool own = _target.GetComponent<exUIButton>() != null;
 		foreach (System.Reflection.MethodInfo m in _target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 		{
 			System.Reflection.ParameterInfo[] p = m.GetParameters();
 			if (!m.Name.StartsWith("On") || p.Length != 1 || p[0].ParameterType != typeof(exUIEvent) || m.DeclaringType.Assembly != typeof(Game).Assembly)
 				continue;
 			string evt = m.Name.Contains("Down") || m.Name == "OnHoldAnim" ? "onPressDown" : m.Name.EndsWith("Up") || m.Name == "OnUnholdAnim" ? "onPressUp" : "onClick";
-			GameObject button = own ? _target.gameObject : Scene.Make(Path(_under) + "/" + m.Name, typeof(exUIButton));
+			string field;
+			if (!buttonFields.TryGetValue(m.Name, out field) || _target.GetType().GetField(field) == null)
+				field = m.Name;
+			GameObject button = own ? _target.gameObject : Scene.Make(Path(_under) + "/" + field);
+			if (button.GetComponent<exUIControl>() == null)
+				button.AddComponent<exUIButton>();
 			Binding b = button.AddComponent<Binding>();
 			b.target = _target;
 			b.handler = m.Name;

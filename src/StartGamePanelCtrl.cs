@@ -211,6 +211,7 @@ public class StartGamePanelCtrl : MonoBehaviour {
 		yield return MainMenuStage.inst.StartCoroutine(unlockConfirm.FadeOut());
 		
 		MainMenuStage.inst.EnableButtons(true, btns);
+		heroSelEntry.Init(this, curShowHeroID);
 	}
 
     public void OnUnlockHero(int _heroID) {

@@ -26,7 +26,7 @@ public class GameTests
 		}
 		Play.Do("press /ui/HomePanel OnStart", "wait 1");
 		for (int i = 0; i < _hero; i++)
-			Play.Do("press /ui/StartGamePanel/heroSelEntry OnRollRight", "wait 0.5");
+			Play.Do("press /ui/StartGamePanel/heroSelEntry OnRollRight", "wait 1");
 		Assert.Equal(_hero, Game.currentHeroID);
 		return dir;
 	}

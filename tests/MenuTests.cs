@@ -45,6 +45,9 @@ public class MenuTests
 	public void HomeStartsPrepareAndEscapeQuits()
 	{
 		Play.Menu();
+		// A panel's button out of view can't be pressed.
+		Play.Do("press /modalUI/QuestInfoPanel OnContinue", "wait 1");
+		Assert.Equal(10, Game.playerProfile.energy);
 		Play.Do("press /ui/HomePanel OnStart", "wait 1");
 		Assert.Equal("StartGamePanel", Play.Panel(ui));
 		Play.Do("key Escape", "wait 1");
@@ -102,6 +105,9 @@ public class MenuTests
 		Assert.Equal(0, Game.playerProfile.gold);
 		Assert.Contains(2, Game.playerProfile.unlockedHeroes);
 		Assert.Equal(2, Game.playerProfile.currentHero);
+		// An unlocked hero's unlock can't be pressed again.
+		Play.Do("press " + hero + " OnUnlock", "wait 1");
+		Assert.Null(GameObject.Find(prepare + "/unlockConfirm"));
 
 		Play.Do("press " + hero + " OnRollRight", "wait 1", "press " + hero + " OnUnlock", "wait 1", "press " + prepare + "/unlockConfirm OnCancel", "wait 1");
 		Assert.Equal("StartGamePanel", Play.Panel(ui));
