@@ -49,10 +49,9 @@ public class ArcadeStage : GameStage {
 			curArcadeInfo.scoreToNextLevel,
 			startProgress);
 
-		// Level up: curLevel indexes arcadeInfos directly, so reaching the goal on the last entry
-		// runs past the array.
+		// Level up: curLevel indexes arcadeInfos directly; the goal of the last entry keeps it.
 		ui.arcadeProgressCtrl.onReachGoal += () => {
-			curLevel++;
+			curLevel = Mathf.Min(curLevel + 1, Game.arcadeInfos.Length - 1);
 			curArcadeInfo = Game.arcadeInfos[curLevel];
 			comboModifier = curArcadeInfo.comboModifier;
 			board.InitByArcadeInfo(curArcadeInfo);

@@ -47,7 +47,7 @@ public class ComboDisplay : MonoBehaviour
 		// 表示
 		numFont.text = "x" + _count;
 		// Each combo step past the first adds 10 percent. For example, x3 shows +20%.
-		percentageFont.text = "+" + (_count - 1)*0.1*100 + "%";
+		percentageFont.text = "+" + (_count - 1)*10 + "%";
 
 		// 開始
 		popCurve.Start(true, -1.0f);

@@ -166,6 +166,11 @@ public class GameTests
 		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv2", 60));
 		Assert.True(ui.levelUpCtrl.txtLevelUp.enabled);
 		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv10", 400));
+		// Past the last level's goal the game stays on it.
+		ui.arcadeProgressCtrl.AddScore(100000000);
+		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv40", 400));
+		Play.Do("wait 3");
+		Play.NoErrors();
 
 		// A full board where no three coins touch: the next settled frame is game over.
 		BoardPattern full = ScriptableObject.CreateInstance<BoardPattern>();
@@ -175,10 +180,10 @@ public class GameTests
 		((ArcadeStage)GameStage.inst).ResetMoveUpTimer();
 		Play.Do("wait 1");
 		Assert.True(GameStage.inst.IsGameOver());
-		Assert.Equal(1, Game.playerProfile.arcadeHeadstartIdx);
+		Assert.Equal(4, Game.playerProfile.arcadeHeadstartIdx);
 
 		Play.Menu(dir);
-		Assert.Equal(1, Game.playerProfile.arcadeHeadstartIdx);
+		Assert.Equal(4, Game.playerProfile.arcadeHeadstartIdx);
 		Play.NoErrors();
 	}
 
