@@ -83,13 +83,12 @@ public static class Program
 		exUIControl button = _handler == null ? go.GetComponent<exUIButton>() : null;
 		string evt = "onClick";
 		if (_handler != null)
-			foreach (GameObject root in Engine.Roots())
-				foreach (Binding b in root.GetComponentsInChildren<Binding>(true))
-					if (b.target.gameObject == go && b.handler == _handler)
-					{
-						button = b.GetComponent<exUIControl>();
-						evt = b.evt;
-					}
+			foreach (Binding b in go.GetComponentsInChildren<Binding>(true))
+				if (b.target.gameObject == go && b.handler == _handler)
+				{
+					button = b.GetComponent<exUIControl>();
+					evt = b.evt;
+				}
 		if (button == null)
 			throw new Exception("no " + (_handler ?? "button") + " at " + _path);
 		string why = !exUIMng.inst.enabled ? "UI input is off" : !button.activeInHierarchy ? "inactive" : !Shown(button.transform) ? "out of view" : null;
