@@ -93,17 +93,20 @@ public class ArcadeProgressCtrl : MonoBehaviour
 				isUpdatingProgress = false;
 
 				if(progress >= 1.0f) {
-					barGlow.enabled = true;
-					isBarGlowing = true;
-					barGlowCurve.Start(true, -1.0f);
-
 					// The score past the goal is kept so the next Init can carry it into the next
 					// level's bar. Example: with a goal of 100 and a total of 130, remain is 30.
 					remain = destScore - goal;
 
 					if(onReachGoal != null) {
 						onReachGoal();
+						// The next level's Init has set the bar; it is kept below.
+						progress = progressBar.progress;
 					}
+
+					// Started after Init, which turns the glow off.
+					barGlow.enabled = true;
+					isBarGlowing = true;
+					barGlowCurve.Start(true, -1.0f);
 				}
 			}
 

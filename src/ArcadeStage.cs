@@ -142,7 +142,7 @@ public class ArcadeStage : GameStage {
 			} else {
 				dropDownTimer += Time.smoothDeltaTime;
 			}
-			if (dropDownTimer / curArcadeInfo.dropDownInterval > 0.6) {
+			if (curArcadeInfo.dropDownInterval > 0f && dropDownTimer / curArcadeInfo.dropDownInterval > 0.6) {
 				dropDownIndicator.ShowIndicator();
 			}
 		}

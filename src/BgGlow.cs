@@ -74,6 +74,7 @@ public class BgGlow : MonoBehaviour
 	public void Reset()
 	{
 		willStop = false;
+		starting = false;
 		this.enabled = false;
 		spbg.enabled = false;
 		transform.position = GameStagePoolMng.outOfWorld;
@@ -93,9 +94,7 @@ public class BgGlow : MonoBehaviour
 			
 			spbg.enabled = true;
 			
-			// This reads text.color before the null check below, so text must be set through Init
-			// before calling.
-			Color temp = text.color;
+			Color temp = bgColor;
 			temp.a = 0.0f;
 			spbg.color = temp;
 			

@@ -111,8 +111,8 @@ public class CasualProgressCtrl : MonoBehaviour
 			}
 
 			// Rounding down means the count text only reaches the goal once the bar gets to
-			// exactly 1.
-			curCount = Mathf.FloorToInt(progress * goal);
+			// exactly 1. A finished update shows the count itself.
+			curCount = isUpdatingProgress ? Mathf.FloorToInt(progress * goal) : destGoalCount;
 			progressBar.progress = progress;
 			txtGoal.text = curCount.ToString() + "/" + goal.ToString();
 		}

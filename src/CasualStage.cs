@@ -218,7 +218,7 @@ public class CasualStage : GameStage {
 			} else {
 				dropDownTimer += Time.smoothDeltaTime;
 			}
-			if (dropDownTimer / levelInfo.dropDownInterval > 0.6) {
+			if (levelInfo.dropDownInterval > 0f && dropDownTimer / levelInfo.dropDownInterval > 0.6) {
 				dropDownIndicator.ShowIndicator();
 			}
 		}

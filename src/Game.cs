@@ -732,7 +732,7 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
-    /// A second Game (for example in a scene opened directly to play a level) returns before
+    /// A second Game (for example in a scene opened directly to play a level) is destroyed before
     /// anything runs, so the first instance stays the owner of all static state.
     /// </summary>
     void Awake () 
@@ -741,6 +741,7 @@ public class Game : MonoBehaviour
         {
             // game state existed already
             // due to the existence of command-line argument "play a level"
+            Destroy(gameObject);
             return;
         }
         else
@@ -956,6 +957,7 @@ public class Game : MonoBehaviour
             playerProfile.spellUsage[i] = 2;
         }
         playerProfile.isNewAccount = false;
+        SavePlayerProfile();
     }
 
     public static void GainGold(int _gold)

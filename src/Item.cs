@@ -721,8 +721,6 @@ public class Item : MonoBehaviour
         {
 			ice.enabled = false;
             iceState = IceState.None;
-            // Subscription is removed before re-adding elsewhere; SetIce with a nonzero level
-            // while already iced adds TickStep again.
             GameStage.inst.onTickStep -= TickStep;
             ice.GetComponent<exSpriteAnimation>().Stop();
         }
@@ -730,6 +728,8 @@ public class Item : MonoBehaviour
         {
             ice.enabled = true;
             iceState = IceState.Normal;
+            // Removed first, so an item iced again keeps a single subscription.
+            GameStage.inst.onTickStep -= TickStep;
             GameStage.inst.onTickStep += TickStep;
             iceDuration = GameStage.inst.board.GetIceDuration(_level);
             iceTimer = 0;

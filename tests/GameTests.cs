@@ -163,7 +163,10 @@ public class GameTests
 		int top = Top();
 		Play.Do("wait 10.5");
 		Assert.True(Top() > top);
-		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv2", 60));
+		// On the level-up frame the bar starts the new level and glows.
+		for (int i = 0; i < 3600 && Play.Text("/inGameUI/ProgressCtrl/txtLv") != "Lv2"; i++)
+			Play.Do("wait 0.01");
+		Assert.True(ui.arcadeProgressCtrl.GetCurrentProgress() < 1f && ui.arcadeProgressCtrl.barGlow.enabled);
 		Assert.True(ui.levelUpCtrl.txtLevelUp.enabled);
 		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv10", 400));
 		// Past the last level's goal the game stays on it.
