@@ -87,7 +87,7 @@ public class GameStageAudioMng : MonoBehaviour
 
 	public void Reset()
 	{
-		timerAudio.Stop();
+		StopTimerTick();
 	}
 
 	public void UpdateSettings()

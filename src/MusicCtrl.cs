@@ -28,10 +28,10 @@ public class MusicCtrl : MonoBehaviour
 	private int 						curIdx;					// 再生予約管理をする配列において、今どの位置を触っているか
 	private int 						endIdx;					// 再生予約管理をする配列において、最後の予約が格納されている位置
 	/// <summary>
-	/// Starts one slot before endIdx so that curIdx == prevEndIdx means nothing is queued after the
-	/// current clip.
+	/// Starts equal to curIdx, since curIdx == prevEndIdx means nothing is queued after the current
+	/// clip.
 	/// </summary>
-	private int							prevEndIdx = MAX_CLIPS - 1;	// 再生予約管理をする配列において、最後から数えて2番目の予約が格納されている位置
+	private int							prevEndIdx = 0;	// 再生予約管理をする配列において、最後から数えて2番目の予約が格納されている位置
 	private bool						isLastClipLoop;			// 予約されている最後の曲がループが掛かった状態か
 	private bool						checkForSwitch;			// 曲の終わりが近いか判定しているか
 	private bool						doMusicTransition;		// プレイヤーの切り替えを行っているか
@@ -72,7 +72,7 @@ public class MusicCtrl : MonoBehaviour
 	{
 		curIdx = 0;
 		endIdx = 0;
-		prevEndIdx = MAX_CLIPS-1;
+		prevEndIdx = 0;
 	}
 
 	private void Awake()
@@ -208,12 +208,13 @@ public class MusicCtrl : MonoBehaviour
 	public void Play(AudioClip _clip, float _vol, bool _loop, float _transDuration = 0.1f)
 	{
 		playing = true;
-		doMusicTransition = false;
 
 		// Asking for the clip that is already playing does nothing, so the track does not restart.
 		if (curMusicPlayer.isPlaying && curMusicPlayer.clip == _clip) {
 			return;
 		}
+
+		doMusicTransition = false;
 
 		if (!curMusicPlayer.isPlaying) {
 			curMusicPlayer.time = 0.0f;
@@ -258,9 +259,10 @@ public class MusicCtrl : MonoBehaviour
 
 		ClipInfo prevInfo = clipInfoList[i];
 
-		// The previous slot is empty only when nothing is playing or queued, so this clip starts
-		// at once. Otherwise LateUpdate starts it when the earlier clip nears its end.
-		if (prevInfo.clip == null) {	// 前の曲が流れてない場合はスタート。
+		// With the previous slot empty, or the last clip played out, this clip starts at once.
+		// Otherwise LateUpdate starts it when the earlier clip nears its end.
+		if (prevInfo.clip == null || !curMusicPlayer.isPlaying) {	// 前の曲が流れてない場合はスタート。
+			curIdx = endIdx;
 			curMusicPlayer.time = 0.0f;
 			curMusicPlayer.clip = _clip;
 			curMusicPlayer.loop = _loop;

@@ -72,7 +72,7 @@ public class exAudioPool
     {
         if (size == 0) return null;
         if (idx >= size) idx = 0;
-        AudioSource aud = audioSources[idx];
+        AudioSource aud = audioSources[idx++];
         return aud;
     }
 }

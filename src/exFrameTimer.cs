@@ -57,8 +57,11 @@ public struct exFrameTimer
             {
                 onTimesUp();
             }
-            // onTimesUp runs first, then onStop.
-            Stop();
+            // onTimesUp runs first, then onStop, unless onTimesUp started the timer again.
+            if(TimesUp())
+            {
+                Stop();
+            }
         }
     }
 

@@ -104,6 +104,7 @@ public class exGameObjectPool
     public GameObject Request(Vector2 _pos)
     {
         var go = Request();
+        if(go == null) return null;
         go.transform.position = new Vector3(_pos.x, _pos.y, go.transform.position.z);
         return go;
     }
@@ -111,6 +112,7 @@ public class exGameObjectPool
     public GameObject Request(Vector3 _pos, Quaternion _rot)
     {
         var go = Request();
+        if(go == null) return null;
         go.transform.position = _pos;
         go.transform.rotation = _rot;
         return go;

@@ -78,7 +78,7 @@ public class exGameUtility
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             serializer.Serialize(stream, _data);
 
-            string txt = Encrypt(Encoding.ASCII.GetString(stream.ToArray()));
+            string txt = Encrypt(Encoding.GetEncoding(28591).GetString(stream.ToArray()));
 
             using (FileStream outFile = File.Open(Path.Combine(Application.persistentDataPath, _name + ".bin"), FileMode.Create, FileAccess.Write))
             { 
@@ -97,7 +97,7 @@ public class exGameUtility
             return new T();
         }
 
-        byte[] buffer = Encoding.ASCII.GetBytes(Decrypt(File.ReadAllText(path)));
+        byte[] buffer = Encoding.GetEncoding(28591).GetBytes(Decrypt(File.ReadAllText(path)));
         using (MemoryStream stream = new MemoryStream(buffer, 4, buffer.Length - 4))
         {
             XmlSerializer serializer = new XmlSerializer(typeof(T));

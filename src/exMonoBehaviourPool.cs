@@ -87,6 +87,7 @@ public class exMonoBehaviourPool<T> where T : MonoBehaviour
     public T Request(Vector2 _pos)
     {
         var comp = Request();
+        if(comp == null) return null;
         comp.transform.position = new Vector3(_pos.x, _pos.y, comp.transform.position.z);
         return comp;
     }
@@ -94,6 +95,7 @@ public class exMonoBehaviourPool<T> where T : MonoBehaviour
     public T Request(Vector3 _pos, Quaternion _rot)
     {
         var comp = Request();
+        if(comp == null) return null;
         comp.transform.position = _pos;
         comp.transform.rotation = _rot;
         return comp;

@@ -47,10 +47,10 @@ public class exProbability
         //Get a random number from the range 0-1
         float x = Random.Range(0f, 1f);
 
-        // Returns the first slot whose cumulative value is above x.
+        // Returns the first slot whose cumulative value is above x, or reaches 1 when x is 1.
         for(int i = 0; i < cdf.Count; ++i)
         {
-            if(x < cdf[i])
+            if(x < cdf[i] || cdf[i] >= 1f)
             {
                 return i;
             }

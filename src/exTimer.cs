@@ -58,8 +58,12 @@ public struct exTimer
             {
                 onTimesUp();
             }
-            // Stop also raises onStop, so onTimesUp is followed by onStop.
-            Stop();
+            // Stop also raises onStop, so onTimesUp is followed by onStop, unless onTimesUp
+            // started the timer again.
+            if(TimesUp())
+            {
+                Stop();
+            }
         }
     }
 
