@@ -23,6 +23,7 @@ public class BtnQuestSel : MonoBehaviour {
 
 	private exUIButton btn;
 	private LevelInfo info;
+	private System.Action<exUIEvent> onClick;
 
 	private void Awake() {
 		btn = GetComponent<exUIButton>();
@@ -83,8 +84,9 @@ public class BtnQuestSel : MonoBehaviour {
 		
 		rewardTxt.gameObject.SetActive(false);
 
-		// Each call adds another click listener to the button.
-		btn.AddEventListener("onClick", (_event) => {
+		// The listener of an earlier call is removed, so one tap acts once, for this quest.
+		btn.RemoveEventListener("onClick", onClick, false);
+		onClick = (_event) => {
 			MainMenuStageAudioMng.inst.PlayBtnPressed();
 			MainMenuStage.inst.ui.questInfoCtrl.InitQuest(_info);
 			
@@ -93,7 +95,8 @@ public class BtnQuestSel : MonoBehaviour {
 			} else {
 				MainMenuStage.inst.ui.GoTo(MainMenuStageUI.PanelType.QuestInfo);
 			}
-		}, false);
+		};
+		btn.AddEventListener("onClick", onClick, false);
 	}
 
 	public void UpdateRewardIcon() {

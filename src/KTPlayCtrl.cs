@@ -87,6 +87,7 @@ public class KTPlayCtrl : MonoBehaviour
                         + currentUser.headerUrl + "   nickname:"
                         + currentUser.nickname + "   gender:" + currentUser.gender + "   city:" + currentUser.city
                         + "   score:" + currentUser.score + "  rank:" + currentUser.rank + "   snsUserId:" + currentUser.snsUserId + "    loginType:" + currentUser.loginType);
+                    if(scoreToReport > 0)ReportScoreAfterLogin();
                 }
             }
                 break;

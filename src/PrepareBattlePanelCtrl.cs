@@ -122,6 +122,7 @@ public class PrepareBattlePanelCtrl : MonoBehaviour
 	{
 		GameObject go = Instantiate(heroEntryPrefab) as GameObject;
 		HeroSelEntry entry = go.GetComponent<HeroSelEntry>();
+		entry.heroID = (int)_hero;
 		exUIControl entryControl = go.GetComponent<exUIControl>();
 		
 		float itemHeight = entryControl.height;

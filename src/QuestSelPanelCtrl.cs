@@ -88,6 +88,7 @@ public class QuestSelPanelCtrl : MonoBehaviour {
 	
 	public void InitLevels() {
 		elementCount = 0;
+		followingLocked = false;
 
         for( int i = 0;i<Game.levelInfos.Length;i++) 
         {

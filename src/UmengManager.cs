@@ -12,11 +12,9 @@ public class UmengManager : MonoBehaviour
         Analytics.onResume(Analytics.AppKey, Analytics.ChannelId);
     }
 
-    void OnApplicationPause()
+    void OnApplicationPause(bool _paused)
     {
-        // The paused argument is not read. The first call pauses and each later call flips between
-        // resume and pause.
-        if (isPause)
+        if (_paused)
         {
             Analytics.onPause();
         }
@@ -24,7 +22,7 @@ public class UmengManager : MonoBehaviour
         {
             Analytics.onResume(Analytics.AppKey, Analytics.ChannelId);
         }
-        isPause = !isPause;
+        isPause = _paused;
     }
 
     void OnApplicationQuit()

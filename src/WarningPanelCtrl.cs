@@ -55,6 +55,7 @@ public class WarningPanelCtrl : MonoBehaviour {
 		title.text = strTitle[(int)_type];
 		txtContent.text = strContent[(int)_type];
 		txtBtn.text = strBtnTxt[(int)_type];
+		btnIgnore.SetActive(false);
 	}
 
 	string downloadUrl = string.Empty;
@@ -75,6 +76,7 @@ public class WarningPanelCtrl : MonoBehaviour {
 		// CurrencyType, replaces "[n]".
 		title.text = strTitle[(int)_type].Replace("[n]", strCurrency[(int)_currencyType]);
 		txtContent.text = strContent[(int)_type].Replace("[n]", strCurrency[(int)_currencyType]);
+		btnIgnore.SetActive(false);
 	}
 
 	void OnBack(exUIEvent _event) {

@@ -19,6 +19,8 @@ public class MenuTests
 		Assert.Equal(new[] { 0 }, Game.playerProfile.unlockedHeroes);
 		Assert.Equal(2, Game.GetSpellUsage(3));
 		Game.SpendGold(30);
+		Play.Do("resume");
+		Assert.DoesNotContain("[Umeng] onPause", Play.log);
 
 		Play.Menu(dir);
 		Assert.Equal(70, Game.playerProfile.gold);
@@ -227,9 +229,12 @@ public class MenuTests
 		Assert.Equal("GoldShopPanel", Play.Panel(ui));
 
 		Game.playerProfile.diamond = 10;
-		Play.Do("press /ui/GoldShopPanel OnBack", "wait 1", "press /ui/DifficultyPanel OnContinue", "wait 1", "press /modalUI/BuyConfirmPanel OnBuyEnergy", "wait 1");
+		Play.Do("press /ui/GoldShopPanel OnBack", "wait 1", "press /modalUI/BuyConfirmPanel OnBuyEnergy", "wait 1");
 		Assert.Equal(10, Game.playerProfile.energy);
 		Assert.Equal(0, Game.playerProfile.diamond);
+		// Back on Difficulty, Continue now starts the game.
+		Play.Do("press /ui/DifficultyPanel OnContinue", "wait 1");
+		Assert.Equal(9, Game.playerProfile.energy);
 	}
 
 	[Fact]
