@@ -198,7 +198,7 @@ public class MusicCtrl : MonoBehaviour
 
 		curIdx = 0;
 		endIdx = 0;
-		prevEndIdx = MAX_CLIPS-1;
+		prevEndIdx = 0;
 
 		isLastClipLoop = false;
 

@@ -14,7 +14,8 @@ public class UmengManager : MonoBehaviour
 
     void OnApplicationPause(bool _paused)
     {
-        if (_paused)
+        isPause = _paused;
+        if (isPause)
         {
             Analytics.onPause();
         }
@@ -22,7 +23,6 @@ public class UmengManager : MonoBehaviour
         {
             Analytics.onResume(Analytics.AppKey, Analytics.ChannelId);
         }
-        isPause = _paused;
     }
 
     void OnApplicationQuit()

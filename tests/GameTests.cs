@@ -92,10 +92,10 @@ public class GameTests
 	}
 
 	// Runs frames until the condition holds (at most _seconds); returns whether it did.
-	static bool Until(Func<bool> _condition, float _seconds)
+	static bool Until(Func<bool> _condition, float _seconds, float _step = 0.05f)
 	{
-		for (float t = 0; t < _seconds && !_condition(); t += 0.05f)
-			Play.Do("wait 0.05");
+		for (float t = 0; t < _seconds && !_condition(); t += _step)
+			Play.Do("wait " + _step.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		return _condition();
 	}
 
@@ -164,8 +164,7 @@ public class GameTests
 		Play.Do("wait 10.5");
 		Assert.True(Top() > top);
 		// On the level-up frame the bar starts the new level and glows.
-		for (int i = 0; i < 3600 && Play.Text("/inGameUI/ProgressCtrl/txtLv") != "Lv2"; i++)
-			Play.Do("wait 0.01");
+		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv2", 60, 1 / 60f));
 		Assert.True(ui.arcadeProgressCtrl.GetCurrentProgress() < 1f && ui.arcadeProgressCtrl.barGlow.enabled);
 		Assert.True(ui.levelUpCtrl.txtLevelUp.enabled);
 		Assert.True(Until(() => Play.Text("/inGameUI/ProgressCtrl/txtLv") == "Lv10", 400));
