@@ -1460,10 +1460,6 @@ public class Board : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts a new item in the cell: an owner still in play disappears, the item takes the cell
-    /// over and is registered. The caller then starts it (Spawn, Idle or MoveupTo).
-    /// </summary>
-    /// <summary>
     /// Places an item of the starting layout, already settled, so its cell starts clean.
     /// </summary>
     private void PlaceStill(Grid _grid, BoardPattern.GridInfo _info)
@@ -1480,6 +1476,10 @@ public class Board : MonoBehaviour
         _grid.dirty = false;
     }
 
+    /// <summary>
+    /// Puts a new item in the cell: an owner still in play disappears, the item takes the cell
+    /// over and is registered. The caller then starts it (Spawn, Idle or MoveupTo).
+    /// </summary>
     private void Place(Grid _grid, Item _item)
     {
         Item owner = _grid.owner;

@@ -170,9 +170,7 @@ public class Grid
 					iB = 9999;
 				}
 				
-				int iRet = iA - iB;
-				
-				return iRet;
+				return iA - iB;
 			}
 	        return 0;
 	    }

@@ -16,22 +16,22 @@ public class QuestBlocker : MonoBehaviour {
 	/// valid for unlockList.
 	/// </summary>
 	public bool Init(int _index){
-		bool isTamed = true;
+		bool isLocked = true;
 		UnlockProgress.UnlockPair pair = Game.unlockProgress.unlockList[_index];
 		
 		int star = Game.playerProfile.star;
 		if(star>=pair.star){
-			isTamed = false;
+			isLocked = false;
 			desc.text = unlockedStr;
 			locked.enabled = false;
 		}else{
-			isTamed = true;
+			isLocked = true;
 			desc.text = lockedStr;
 			locked.enabled = true;
 		}
 		
 		this.star.text = star+"/"+pair.star;
 		
-		return isTamed;
+		return isLocked;
 	}
 }
