@@ -52,9 +52,9 @@ public class DropItem : Item
     {
         base.SetAlpha(_alpha);
 
-        Color _color = sprite.color;
-        _color.a = _alpha;
-        sprite.color = _color;
+        Color color = sprite.color;
+        color.a = _alpha;
+        sprite.color = color;
     }
 
     public override void SetDepth(float _depth)
@@ -65,19 +65,19 @@ public class DropItem : Item
 
     void CastBomb()
     {
-        int _row = grid.row;
-        int _col = grid.col;
+        int row = grid.row;
+        int col = grid.col;
 
-        int _level = Game.GetCurrentHeroLevel();
+        int heroLevel = Game.GetCurrentHeroLevel();
 
         // Order matters only for the count; each cell is bombed once since no offset repeats.
-        int2[] _grids =
+        int2[] cells =
         {
-            new int2(_row + 1, _col),
-            new int2(_row, _col - 1),
-            new int2(_row, _col),
-            new int2(_row, _col + 1),
-            new int2(_row - 1, _col),
+            new int2(row + 1, col),
+            new int2(row, col - 1),
+            new int2(row, col),
+            new int2(row, col + 1),
+            new int2(row - 1, col),
         };
 
         // Reach grows with hero level: level 0 hits the 5-cell plus, 1 adds both lower diagonals
@@ -85,34 +85,34 @@ public class DropItem : Item
         // 5 and above also flanks that cell (14). Rows grow downward here only by convention of
         // GetGrid_Down; offsets are not clipped to the board, so BombAt receives out-of-range
         // coordinates at edges.
-        if (_level > 0)
+        if (heroLevel > 0)
         {
-            System.Array.Resize<int2>(ref _grids, 7);
-            _grids[5] = new int2(_row - 1, _col - 1);
-            _grids[6] = new int2(_row - 1, _col + 1);
+            System.Array.Resize<int2>(ref cells, 7);
+            cells[5] = new int2(row - 1, col - 1);
+            cells[6] = new int2(row - 1, col + 1);
 
-            if (_level > 1)
+            if (heroLevel > 1)
             {
-                System.Array.Resize<int2>(ref _grids, 9);
-                _grids[7] = new int2(_row + 1, _col - 1);
-                _grids[8] = new int2(_row + 1, _col + 1);
+                System.Array.Resize<int2>(ref cells, 9);
+                cells[7] = new int2(row + 1, col - 1);
+                cells[8] = new int2(row + 1, col + 1);
 
-                if (_level > 2)
+                if (heroLevel > 2)
                 {
-                    System.Array.Resize<int2>(ref _grids, 11);
-                    _grids[9] = new int2(_row, _col - 2);
-                    _grids[10] = new int2(_row, _col + 2);
+                    System.Array.Resize<int2>(ref cells, 11);
+                    cells[9] = new int2(row, col - 2);
+                    cells[10] = new int2(row, col + 2);
 
-                    if (_level > 3)
+                    if (heroLevel > 3)
                     {
-                        System.Array.Resize<int2>(ref _grids, 12);
-                        _grids[11] = new int2(_row - 2, _col);
+                        System.Array.Resize<int2>(ref cells, 12);
+                        cells[11] = new int2(row - 2, col);
 
-                        if (_level > 4)
+                        if (heroLevel > 4)
                         {
-                            System.Array.Resize<int2>(ref _grids, 14);
-                            _grids[12] = new int2(_row - 2, _col - 1);
-                            _grids[13] = new int2(_row - 2, _col + 1);
+                            System.Array.Resize<int2>(ref cells, 14);
+                            cells[12] = new int2(row - 2, col - 1);
+                            cells[13] = new int2(row - 2, col + 1);
                         }
                     }
                 }
@@ -122,14 +122,14 @@ public class DropItem : Item
         // Only cells where BombAt reports a hit count toward quest progress; none means no quest
         // call.
         int count = 0;
-        for (int _i = 0; _i < _grids.Length; ++_i)
+        for (int i = 0; i < cells.Length; ++i)
         {
-            int2 _grid = _grids[_i];
-            if (GameStage.inst.BombAt(_grid.x, _grid.y, scoreMultiplier)) count++;
+            int2 cell = cells[i];
+            if (GameStage.inst.BombAt(cell.x, cell.y, scoreMultiplier)) count++;
         }
         if (count > 0)
         {
-            ((CasualStage)GameStage.inst).onQuestClearCoin(GameStage.inst.board.GridCenter(_row, _col), count);
+            ((CasualStage)GameStage.inst).onQuestClearCoin(GameStage.inst.board.GridCenter(row, col), count);
         }
         GameStageAudioMng.inst.PlayExplosion();
     }
@@ -137,45 +137,45 @@ public class DropItem : Item
     void CastEliminate()
     {
         // Stays -1 unless a coin is found underneath; a coin whose own level is -1 clears nothing.
-        int _level = -1;
-        int _heroLevel = Game.GetCurrentHeroLevel();
+        int coinLevel = -1;
+        int heroLevel = Game.GetCurrentHeroLevel();
 
         Board board = GameStage.inst.board;
-        Grid grid = board.GetGrid_Down(this.grid);
+        Grid gridDown = board.GetGrid_Down(grid);
         // The item acts on whatever it landed on, so the cell below must hold a normal, occupied,
         // non-stone piece.
-        if (grid != null && grid.isNormal && !grid.isFree && !grid.isStone)
+        if (gridDown != null && gridDown.isNormal && !gridDown.isFree && !gridDown.isStone)
         {
-            if (grid.owner.isCoin)
+            if (gridDown.owner.isCoin)
             {
-                Coin _coin = (Coin)grid.owner;
-                _level = _coin.level;
-                if (_level != -1)
+                Coin landedCoin = (Coin)gridDown.owner;
+                coinLevel = landedCoin.level;
+                if (coinLevel != -1)
                 {
                     int coinBroken = 0;
-                    for (int _j = 0; _j < board.maxRow; ++_j)
+                    for (int r = 0; r < board.maxRow; ++r)
                     {
-                        for (int _i = 0; _i < board.maxCol; ++_i)
+                        for (int c = 0; c < board.maxCol; ++c)
                         {
-                            Grid _grid = board.GetGrid(_j, _i);
-                            if (_grid.isFree) continue;
+                            Grid cell = board.GetGrid(r, c);
+                            if (cell.isFree) continue;
 
                             // Pieces still moving are skipped so only settled pieces of the board
                             // are cleared.
-                            if (!_grid.owner.isStable) continue;
+                            if (!cell.owner.isStable) continue;
 
-                            if (_grid.owner.isCoin)
+                            if (cell.owner.isCoin)
                             {
-                                Coin _c = (Coin)_grid.owner;
-                                if (_c.level == _level)
+                                Coin coin = (Coin)cell.owner;
+                                if (coin.level == coinLevel)
                                 {
-                                    Vector2 _world = board.GridToWorld(_grid.center);
-                                    GameStage.inst.OnSpecialClear(_c, _world, 1f);
-                                    _c.Eliminate(_heroLevel);
+                                    Vector2 world = board.GridToWorld(cell.center);
+                                    GameStage.inst.OnSpecialClear(coin, world, 1f);
+                                    coin.Eliminate(heroLevel);
                                     // Eliminate is called on every match, but only pieces whose
                                     // armor the hero level reaches count as broken, e.g. hero
                                     // level 2 breaks armor 0-2 but not armor 3.
-                                    if (_heroLevel >= _c.armorLevel) coinBroken++;
+                                    if (heroLevel >= coin.armorLevel) coinBroken++;
                                 }
                             }
                         }
@@ -183,41 +183,41 @@ public class DropItem : Item
                     
                     // Progress is credited only when the landed-on coin's kind is a stage goal,
                     // using that coin's position for the effect.
-                    if (coinBroken > 0 && GameStage.inst.CheckIfItemIsGoal(_coin))
-                        ((CasualStage)GameStage.inst).onQuestClearCoin(_coin.transform.position, coinBroken);
+                    if (coinBroken > 0 && GameStage.inst.CheckIfItemIsGoal(landedCoin))
+                        ((CasualStage)GameStage.inst).onQuestClearCoin(landedCoin.transform.position, coinBroken);
                 }
             }
-            else if (grid.owner.isBlocker)
+            else if (gridDown.owner.isBlocker)
             {
-                Blocker _blocker = (Blocker)grid.owner;
+                Blocker landedBlocker = (Blocker)gridDown.owner;
                 // Only wooden blockers trigger a board-wide clear; any other blocker type yields
                 // just the sound.
-                if (_blocker.blockerType == BlockerType.Wood)
+                if (landedBlocker.blockerType == BlockerType.Wood)
                 {
                     int blockerBroken = 0;
-                    for (int _j = 0; _j < board.maxRow; ++_j)
+                    for (int r = 0; r < board.maxRow; ++r)
                     {
-                        for (int _i = 0; _i < board.maxCol; ++_i)
+                        for (int c = 0; c < board.maxCol; ++c)
                         {
-                            Grid _grid = board.GetGrid(_j, _i);
-                            if (_grid.isFree) continue;
+                            Grid cell = board.GetGrid(r, c);
+                            if (cell.isFree) continue;
 
-                            if (!_grid.owner.isStable) continue;
-                            if (_grid.owner.isBlocker)
+                            if (!cell.owner.isStable) continue;
+                            if (cell.owner.isBlocker)
                             {
-                                Blocker _b = (Blocker)_grid.owner;
-                                if (_b.blockerType == BlockerType.Wood)
+                                Blocker blocker = (Blocker)cell.owner;
+                                if (blocker.blockerType == BlockerType.Wood)
                                 {
-                                    Vector2 _world = board.GridToWorld(_grid.center);
-                                    GameStage.inst.OnSpecialClear(_b, _world, 1f);
-                                    _b.Eliminate(_heroLevel);
-                                    if (_heroLevel >= _b.armorLevel) blockerBroken++;
+                                    Vector2 world = board.GridToWorld(cell.center);
+                                    GameStage.inst.OnSpecialClear(blocker, world, 1f);
+                                    blocker.Eliminate(heroLevel);
+                                    if (heroLevel >= blocker.armorLevel) blockerBroken++;
                                 }
                             }
                         }
                     }
-                    if (blockerBroken > 0 && GameStage.inst.CheckIfItemIsGoal(_blocker))
-                        ((CasualStage)GameStage.inst).onQuestClearCoin(_blocker.transform.position, blockerBroken);
+                    if (blockerBroken > 0 && GameStage.inst.CheckIfItemIsGoal(landedBlocker))
+                        ((CasualStage)GameStage.inst).onQuestClearCoin(landedBlocker.transform.position, blockerBroken);
                 }
             }
         }
@@ -235,10 +235,10 @@ public class DropItem : Item
 
         if (!movable) return;
 
-        Grid grid = board.GetGrid_Down(this.grid);
+        Grid gridDown = board.GetGrid_Down(grid);
         // Keeps falling while the cell below exists, is empty, not stone and not the bottom row;
         // otherwise it has landed.
-        if (grid != null && !grid.isBottom && grid.isFree && !grid.isStone)
+        if (gridDown != null && !gridDown.isBottom && gridDown.isFree && !gridDown.isStone)
         {
             Falldown();
         }
@@ -254,10 +254,10 @@ public class DropItem : Item
         // Squash-and-stretch on landing keeps area constant: scale 1.25 on y gives 0.8 on x.
         if (isSmashing)
         {
-            float scalex = smashCurve.Step();
-            float scaley = 1.0f / scalex;
+            float scaleY = smashCurve.Step();
+            float scaleX = 1.0f / scaleY;
 
-            trans.localScale = new Vector3(scaley * initScale.x, scalex * initScale.y, initScale.z);
+            trans.localScale = new Vector3(scaleX * initScale.x, scaleY * initScale.y, initScale.z);
 
             if (smashCurve.IsTimeUp())
             {
@@ -267,11 +267,11 @@ public class DropItem : Item
         }
 
         Board board = GameStage.inst.board;
-        Grid grid = board.GetGrid_Down(this.grid);
+        Grid gridDown = board.GetGrid_Down(grid);
 
         // Re-checked every frame so the item drops again if the cell beneath is cleared before it
         // fires.
-        if (grid != null && !grid.isBottom && grid.isFree && !grid.isStone)
+        if (gridDown != null && !gridDown.isBottom && gridDown.isFree && !gridDown.isStone)
         {
             Falldown();
         }
@@ -328,11 +328,11 @@ public class DropItem : Item
     {
         Board board = GameStage.inst.board;
 
-        float _spawn = timer / board.spawnDuration;
+        float t = timer / board.spawnDuration;
         // BackOut overshoots past 1 before settling, giving a pop; at timer equal to spawnDuration
         // scale is exactly initScale.
-        _spawn = exEase.BackOut(_spawn, 2.7f);
-        trans.localScale = new Vector3(initScale.x * _spawn, initScale.y * _spawn, 1.0f);
+        t = exEase.BackOut(t, 2.7f);
+        trans.localScale = new Vector3(initScale.x * t, initScale.y * t, 1.0f);
     }
 
     override protected void EnterBoostState(fsm.State _from, fsm.State _to)
@@ -345,8 +345,7 @@ public class DropItem : Item
 
                     // Speeds the clip so its full length plays in bombDelay, e.g. a 0.6 s clip
                     // with 0.3 s delay runs at speed 2.
-                    float speed = bombAnim.length / bombDelay;
-                    bombAnim.speed = speed;
+                    bombAnim.speed = bombAnim.length / bombDelay;
 
                     spAnim.Play("bomb");
                     break;
@@ -380,11 +379,11 @@ public class DropItem : Item
         Board board = GameStage.inst.board;
 
         // Shrinks from full size to zero over disappearDuration, quickly at first.
-        float _disappear = timer / board.disappearDuration;
-        _disappear = exEase.ExpoOut(_disappear);
-        _disappear = 1.0f - _disappear;
+        float t = timer / board.disappearDuration;
+        t = exEase.ExpoOut(t);
+        t = 1.0f - t;
 
-        trans.localScale = new Vector3(initScale.x * _disappear, initScale.y * _disappear, 1.0f);
+        trans.localScale = new Vector3(initScale.x * t, initScale.y * t, 1.0f);
     }
 
     protected override void EnterFalldownState(fsm.State _from, fsm.State _to)

@@ -417,25 +417,25 @@ public class Item : MonoBehaviour
             curState.onAction(curState);
         }
 
-        var nextState = visualStateList [ (int)this.nextState ];
+        var nextVisualState = visualStateList [ (int)nextState ];
 
-        if (state != this.nextState)
+        if (state != nextState)
         {
             timer = 0.0f;
 
             // trigger callback
             if (curState != null && curState.onExit != null)
             {
-                curState.onExit(curState, nextState);
+                curState.onExit(curState, nextVisualState);
             }
 
-            if (nextState != null && nextState.onEnter != null)
+            if (nextVisualState != null && nextVisualState.onEnter != null)
             {
-                nextState.onEnter(curState, nextState);
+                nextVisualState.onEnter(curState, nextVisualState);
             }
         }
         
-        state = this.nextState;
+        state = nextState;
     }
     #endregion
 
@@ -734,7 +734,7 @@ public class Item : MonoBehaviour
             iceDuration = GameStage.inst.board.GetIceDuration(_level);
             iceTimer = 0;
             ice.GetComponent<exSpriteAnimation>().Play("iceIdle");
-            ice.color = new Color(1,1,1,1);
+            ice.color = Color.white;
         }
     }
 
@@ -1013,9 +1013,9 @@ public class Item : MonoBehaviour
             float v = smashCurve.Step();
             // Inverse x scale keeps the area roughly constant while squashing, e.g. v 0.8 gives x
             // 1.25.
-            float d = 1 / v;
+            float scaleX = 1 / v;
 
-            trans.localScale = new Vector3(d * initScale.x, v * initScale.y, initScale.z);
+            trans.localScale = new Vector3(scaleX * initScale.x, v * initScale.y, initScale.z);
 
             if (smashCurve.IsTimeUp())
             {

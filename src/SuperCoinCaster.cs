@@ -307,7 +307,7 @@ public class SuperCoinCaster_TheFool : SuperCoinCaster
 		timer += Time.deltaTime;
 		// One explosion every interval seconds, with a wood blocker first, once per cast.
 		if(timer >= interval) {
-			Grid[] none = new Grid[board.maxRow * board.maxCol];
+			Grid[] candidates = new Grid[board.maxRow * board.maxCol];
 			
 			int idx = 0;
 			Grid grid = null;
@@ -321,7 +321,7 @@ public class SuperCoinCaster_TheFool : SuperCoinCaster
 							wood = grid.owner as Blocker;
 							woodIdx = idx;
 						}
-						none[idx] = grid;
+						candidates[idx] = grid;
 						idx++;
 					}
 				}
@@ -343,7 +343,7 @@ public class SuperCoinCaster_TheFool : SuperCoinCaster
 					
 					timer = 0f;
 					curAmount--;
-					none[woodIdx] = none[idx-1];
+					candidates[woodIdx] = candidates[idx-1];
 					idx--;
 					foundWood = true;
 					
@@ -351,8 +351,8 @@ public class SuperCoinCaster_TheFool : SuperCoinCaster
 					woodIdx = -1;
 				} else {
 					int randIdx = Random.Range(0, idx);
-					grid = none[randIdx];
-					none[randIdx] = none[idx-1];
+					grid = candidates[randIdx];
+					candidates[randIdx] = candidates[idx-1];
 					idx--;
 					
 					if(grid.owner != null) {
