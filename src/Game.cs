@@ -81,8 +81,7 @@ public class Game : MonoBehaviour
     {
         get 
         {
-            int value = PlayerPrefs.GetInt("MoneyWitches.isPlayMusic", 1);
-            return value == 1;
+            return PlayerPrefs.GetInt("MoneyWitches.isPlayMusic", 1) == 1;
         }
         set
         {
@@ -102,8 +101,7 @@ public class Game : MonoBehaviour
     {
         get
         {
-            int value = PlayerPrefs.GetInt("MoneyWitches.isPlaySoundFX", 1);
-            return value == 1;
+            return PlayerPrefs.GetInt("MoneyWitches.isPlaySoundFX", 1) == 1;
         }
         set
         {
@@ -123,8 +121,7 @@ public class Game : MonoBehaviour
     {
         get
         {
-            int value = PlayerPrefs.GetInt("MoneyWitches.startDifficulty", 0);
-            return value;
+            return PlayerPrefs.GetInt("MoneyWitches.startDifficulty", 0);
         }
         set
         {
@@ -278,9 +275,7 @@ public class Game : MonoBehaviour
         // The saved spell level chooses which SpellInfo row applies. Returns null if no row has
         // that level.
         int level = playerProfile.spellLevels[_spellID];
-        SpellInfo info = GetSpellInfo(_spellID, level);
-
-        return info;
+        return GetSpellInfo(_spellID, level);
     }
 
     public static PurchaseInfo GetPurchaseInfo(int _purchaseID)
@@ -483,10 +478,7 @@ public class Game : MonoBehaviour
         else
         {
             HeroEntry h = GetHeroEntry(_heroID);
-            CurrencyType type = h.currencyType;
-            int price = h.unlockPrice;
-
-            unlock = Game.CanAfford(type, price);
+            unlock = Game.CanAfford(h.currencyType, h.unlockPrice);
         }
 
         return unlock;
@@ -529,7 +521,7 @@ public class Game : MonoBehaviour
             SpellType[] spells = Game.GetHeroEntry(playerProfile.unlockedHeroes[i]).spells;
             for (int j = 0; j < 3; j++)
             {
-                if ((int)spells[j] != (int)SpellType.empty && !allSpells.Contains(spells[j]))
+                if (spells[j] != SpellType.empty && !allSpells.Contains(spells[j]))
                 {
                     allSpells.Add(spells[j]);
                 }
@@ -1279,9 +1271,7 @@ public class Game : MonoBehaviour
         float secondsLeft = (Game.MaxEnergy - playerProfile.energy)*(float)recoverTimePerEnergy.TotalSeconds 
                             - (float)span.TotalSeconds;
 
-        int intSeconds = Mathf.FloorToInt(secondsLeft);
-
-        return intSeconds;
+        return Mathf.FloorToInt(secondsLeft);
     }
 
     public static bool HasNewVersion()

@@ -29,7 +29,7 @@ public class Loading : MonoBehaviour {
 		Color to = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 		if (_show) {
 			from = new Color(1.0f, 1.0f, 1.0f, 0.0f);
-			to = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+			to = Color.white;
 		}
 
 		while (timer < _duration) {

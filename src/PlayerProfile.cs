@@ -91,8 +91,8 @@ public class PlayerProfile
         }
 
         // hero
-        var heroCount = 5;
-        // The hero count is fixed at 5 and is not read from hero data.
+        var heroCount = (int)Hero.MAX_COUNT;
+        // The hero count comes from the Hero enum and is not read from hero data.
         heroLevel = new int[heroCount];
     }
 
@@ -101,12 +101,12 @@ public class PlayerProfile
     /// </summary>
     public void UpdateStar()
     {
-        var tmp = 0;
+        var starCount = 0;
         for(int i = 0; i < questRating.Length; ++i)
         {
-            tmp += questRating[i] + 1;
+            starCount += questRating[i] + 1;
         }
 
-        star = tmp;
+        star = starCount;
     }
 }
