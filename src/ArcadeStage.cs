@@ -123,7 +123,7 @@ public class ArcadeStage : GameStage {
 			return;
 		}
 		levelTimer += Time.deltaTime;
-		if (!moveUpPuased) {
+		if (!moveUpPaused) {
 			if (isEiraFreeze) {
 				// Freeze slows the timers to a quarter speed instead of stopping them.
 				moveUpTimer += Time.smoothDeltaTime / 4f;
@@ -216,8 +216,7 @@ public class ArcadeStage : GameStage {
 		base.EnterNormalState(_from, _to);
         scanLineCtrl.PlayScanline();
 
-		TutorialState tutState = Game.GetTutorialState();
-		if (tutState == TutorialState.PrepareGuide) {
+		if (Game.GetTutorialState() == TutorialState.PrepareGuide) {
 			Game.SetTutorialState(TutorialState.AllDone);
 		}
     }

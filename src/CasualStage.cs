@@ -205,7 +205,7 @@ public class CasualStage : GameStage {
 		if (levelPaused) {
 			return;
 		}
-		if (!moveUpPuased) {
+		if (!moveUpPaused) {
 			if (isEiraFreeze) {
 				moveUpTimer += Time.smoothDeltaTime / 4f;
 			} else {
@@ -338,7 +338,7 @@ public class CasualStage : GameStage {
 		}
 
 		if (levelInfo.dropDownInterval > 0f) {
-			float dropDownIntervalMult = 0f;
+			float curDropDownInterval = 0f;
 			// Non-survival levels reset the drop-down timer in danger; survival keeps dropping, at
 			// double the interval.
 			if (levelInfo.goalType != GoalType.Survival && WillDie()) {
@@ -346,12 +346,12 @@ public class CasualStage : GameStage {
 				dropDownIndicator.HideIndicator();	// stop showing indicator in the danger area
 			} else {
 				if (levelInfo.goalType == GoalType.Survival && WillDie()) {
-					dropDownIntervalMult = levelInfo.dropDownInterval * 2f;
+					curDropDownInterval = levelInfo.dropDownInterval * 2f;
 				} else {
-					dropDownIntervalMult = levelInfo.dropDownInterval;
+					curDropDownInterval = levelInfo.dropDownInterval;
 				}
 
-				if (dropDownTimer >= dropDownIntervalMult) {
+				if (dropDownTimer >= curDropDownInterval) {
 					board.SpawnDropDownRow();
 					dropDownTimer = 0f;
 					dropDownIndicator.HideIndicator();
@@ -420,30 +420,30 @@ public class CasualStage : GameStage {
 	}
 
 	public void UpdateFinalScore() {
-		int blockedTime = 0;
+		int remainLimit = 0;
 		if (levelInfo.tickType == TickType.Time) {
-			blockedTime = Mathf.FloorToInt(levelInfo.limitAmount - levelTimer);
+			remainLimit = Mathf.FloorToInt(levelInfo.limitAmount - levelTimer);
 		} else {
-			blockedTime = levelInfo.limitAmount - levelStep;
+			remainLimit = levelInfo.limitAmount - levelStep;
 		}
 		// Unused time adds a share of rank2Score; with 30 of 120 s left and rank2Score 1000 the
 		// bonus is 250.
-		int blockedTimeScore = Mathf.FloorToInt((levelInfo.rank2Score * 1f) * (blockedTime * 1f / levelInfo.limitAmount));
-		totalScore += blockedTimeScore;
+		int remainBonusScore = Mathf.FloorToInt(levelInfo.rank2Score * (remainLimit * 1f / levelInfo.limitAmount));
+		totalScore += remainBonusScore;
 	}
 
 	private void PrepareQuestResultCount(bool _win) {
 		Hero hero = (Hero)Game.currentHeroID;
 		int lv = Game.GetCurrentHeroLevel();
 
-		int blockedTime = 0;
+		int remainLimit = 0;
 		if (levelInfo.tickType == TickType.Time) {
-			blockedTime = Mathf.FloorToInt(levelInfo.limitAmount - levelTimer);
+			remainLimit = Mathf.FloorToInt(levelInfo.limitAmount - levelTimer);
 		} else {
-			blockedTime = levelInfo.limitAmount - levelStep;
+			remainLimit = levelInfo.limitAmount - levelStep;
 		}
 		int rating = levelInfo.GetRating(totalScore);
-		Metrics.CountQuestResult(blockedTime, totalScore, hero, lv, _win, rating);
+		Metrics.CountQuestResult(remainLimit, totalScore, hero, lv, _win, rating);
 	}
 
 	protected override void EnterNormalState(fsm.State _from, fsm.State _to) {

@@ -108,7 +108,7 @@ public class GameStage : Stage {
     public bool debugGridDirty;
 
     protected float moveUpTimer = 0.0f;
-    protected bool moveUpPuased = false;
+    protected bool moveUpPaused = false;
 
     protected float dropDownTimer = 0.0f;
     protected bool dropDownPaused = false;
@@ -628,11 +628,11 @@ public class GameStage : Stage {
     }
 
     public void PauseMoveUp() {
-        moveUpPuased = true;
+        moveUpPaused = true;
     }
 
     public void ResumeMoveUp() {
-        moveUpPuased = false;
+        moveUpPaused = false;
     }
 
     public void ResetMoveUpTimer() {
@@ -795,24 +795,23 @@ public class GameStage : Stage {
     /// </summary>
     private void BoardClear() {
         var itemToDestroy = new Grid[board.maxRow * board.maxCol];
-        int c = 0;
+        int count = 0;
         for (int r = 0; r < board.maxRow; ++r) {
-            for (int cc = 0; cc < board.maxCol; ++cc) {
-                var g = board.GetGrid(r, cc);
+            for (int c = 0; c < board.maxCol; ++c) {
+                var g = board.GetGrid(r, c);
                 if (g.isFree)
                     continue;
 
                 if (!g.owner.isCoin && !g.owner.isBlocker)
                     continue;
 
-                itemToDestroy[c] = g;
-                c++;
+                itemToDestroy[count] = g;
+                count++;
 
             }
         }
 
-        int total = c;
-        for (int i = 0; i < total; ++i) {
+        for (int i = 0; i < count; ++i) {
             var g = itemToDestroy[i];
 
             var item = g.owner;
@@ -956,7 +955,7 @@ public class GameStage : Stage {
         if (grid != null) {
             
             Vector2 worldPos = board.GridToWorld(grid.center);
-            Vector2 newWorldPos = worldPos;
+            Vector2 centerPos = worldPos;
             worldPos.y -= board.gridSize / 2;
             var fx = GameStagePoolMng.inst.SpawnSimpleFX(worldPos);
             fx.SetDepth(5);
@@ -971,7 +970,7 @@ public class GameStage : Stage {
                     if (GameStage.inst.CheckIfArmorBreakIsGoal(grid.owner.armorType))
                         (GameStage.inst as CasualStage).onQuestClearCoin(grid.owner.transform.position, 1);
                     grid.owner.Disappear();
-                    OnSpecialClear(grid.owner, newWorldPos, _scoreMultiplier);
+                    OnSpecialClear(grid.owner, centerPos, _scoreMultiplier);
                 }
             }
         }
@@ -989,7 +988,7 @@ public class GameStage : Stage {
         if (grid != null) {
             
             Vector2 worldPos = board.GridToWorld(grid.center);
-            Vector2 newWorldPos = worldPos;
+            Vector2 centerPos = worldPos;
             worldPos.y -= board.gridSize / 2;
             var fx = GameStagePoolMng.inst.SpawnSimpleFX(worldPos);
             fx.SetDepth(5);
@@ -1007,7 +1006,7 @@ public class GameStage : Stage {
                         }
 
                         grid.owner.Disappear();
-                        OnSpecialClear(grid.owner, newWorldPos, 1f);
+                        OnSpecialClear(grid.owner, centerPos, 1f);
                     } else {
                         grid.owner.Armorbreak();
                     }

@@ -273,8 +273,8 @@ public class TutorialCtrl : MonoBehaviour
         }
 
         ShowTutorialDesc( 3 );
-        Transform pointTarget1 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
-        ShowPointArrow( pointTarget1 );
+        Transform pointTarget0 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
+        ShowPointArrow( pointTarget0 );
         while (isWaitingNext) {
             yield return 0;
         }
@@ -311,8 +311,8 @@ public class TutorialCtrl : MonoBehaviour
         }
 
         ShowTutorialDesc( 3 );
-        Transform pointTarget1 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
-        ShowPointArrow( pointTarget1 );
+        Transform pointTarget0 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
+        ShowPointArrow( pointTarget0 );
         while (isWaitingNext) {
             yield return 0;
         }
@@ -327,8 +327,7 @@ public class TutorialCtrl : MonoBehaviour
         Board board = GameStage.inst.board;
 
         ShowTutorialDesc( 0 );
-        Vector3 targetPos = new Vector3( 0, -100, 0 );
-        ShowPointArrow( targetPos );
+        ShowPointArrow( new Vector3( 0, -100, 0 ) );
         while( isWaitingNext ) {
             yield return 0;
         }
@@ -366,8 +365,8 @@ public class TutorialCtrl : MonoBehaviour
         Board board = GameStage.inst.board;
 
         ShowTutorialDesc( 0 );
-        Transform pointTarget1 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
-        ShowPointArrow( pointTarget1 );
+        Transform pointTarget0 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
+        ShowPointArrow( pointTarget0 );
         while( isWaitingNext ) {
             yield return 0;
         }
@@ -405,14 +404,14 @@ public class TutorialCtrl : MonoBehaviour
             }
 
             ShowTutorialDesc( 1 );
-            Transform pointTarget1 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
-            ShowPointArrow( pointTarget1 );
+            Transform pointTarget0 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
+            ShowPointArrow( pointTarget0 );
             while (isWaitingNext) {
                 yield return 0;
             }
             // The arrow is shown again because ShowTutorialDesc set the step, and NextStep hid
             // pointArrow through HideTutorialDesc.
-            ShowPointArrow( pointTarget1 );
+            ShowPointArrow( pointTarget0 );
 
             exUIButton btn = GameStage.inst.heroDisplay.spells[0].GetComponent<exUIButton>();
             // AddEvent sets isWaitingNext itself, so the loop below waits for the spell button
@@ -492,8 +491,8 @@ public class TutorialCtrl : MonoBehaviour
         Board board = GameStage.inst.board;
 
         ShowTutorialDesc( 0 );
-        Transform pointTarget1 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
-        ShowPointArrow( pointTarget1 );
+        Transform pointTarget0 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
+        ShowPointArrow( pointTarget0 );
         while( isWaitingNext ) {
             yield return 0;
         }
@@ -542,8 +541,7 @@ public class TutorialCtrl : MonoBehaviour
         }
 
         ShowTutorialDesc( 1 );
-        Vector3 targetPos = new Vector3( -80, -180, 0 );
-        ShowPointArrow( targetPos );
+        ShowPointArrow( new Vector3( -80, -180, 0 ) );
         while( isWaitingNext ) {
             yield return 0;
         }
@@ -568,8 +566,7 @@ public class TutorialCtrl : MonoBehaviour
         Board board = GameStage.inst.board;
 
         ShowTutorialDesc( 0 );
-        Vector3 targetPos = new Vector3( -80, -260, 0 );
-        ShowPointArrow( targetPos );
+        ShowPointArrow( new Vector3( -80, -260, 0 ) );
         while( isWaitingNext ) {
             yield return 0;
         }
@@ -593,8 +590,8 @@ public class TutorialCtrl : MonoBehaviour
             yield return 0;
         }
         ShowTutorialDesc( 3 );
-        Transform pointTarget1 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
-        ShowPointArrow( pointTarget1 );
+        Transform pointTarget0 = exGameUtility.SafeFind<Transform>( tutorialInfo.pointArrowTargetPath[0] );
+        ShowPointArrow( pointTarget0 );
         while (isWaitingNext) {
             yield return 0;
         }
@@ -625,7 +622,7 @@ public class TutorialCtrl : MonoBehaviour
     /// This turns a direction index into a clockwise z rotation in 90-degree steps: 0→0, 1→-90,
     /// 2→-180, 3→-270.
     /// </summary>
-    private int GetDirection( int _direction )
+    private int GetDirectionAngle( int _direction )
     {
         return -(_direction * 90);
     }
@@ -642,8 +639,7 @@ public class TutorialCtrl : MonoBehaviour
         finger.enabled = false;
 
         for( int i = 0; i < arrows.Count; ++i ) {
-            exSprite sprite = arrows[i];
-            GameStagePoolMng.inst.DespawnArrow( sprite );
+            GameStagePoolMng.inst.DespawnArrow( arrows[i] );
         }
         isWaitingNext = false;
     }
@@ -673,13 +669,13 @@ public class TutorialCtrl : MonoBehaviour
         arrows.Clear();
         for( int i = 0; i < curArrowInfo.arrowList.Count; ++i )
         {
-            ArrowInfo.ArrowGrid temp = curArrowInfo.arrowList[i];
-            int2 currentLoc = temp.pos;
+            ArrowInfo.ArrowGrid arrowGrid = curArrowInfo.arrowList[i];
+            int2 currentLoc = arrowGrid.pos;
             Vector2 gridCenter = GameStage.inst.board.GridCenter( currentLoc.x, currentLoc.y );
             Vector3 location = new Vector3( gridCenter.x, gridCenter.y, 0 );
             exSprite newArrow = GameStagePoolMng.inst.SpawnArrow( location );
-            newArrow.textureInfo = GameStage.inst.assetMng.GetArrowTexture( temp.type );
-            newArrow.transform.localEulerAngles = new Vector3( 0, 0, GetDirection( temp.direction ) );
+            newArrow.textureInfo = GameStage.inst.assetMng.GetArrowTexture( arrowGrid.type );
+            newArrow.transform.localEulerAngles = new Vector3( 0, 0, GetDirectionAngle( arrowGrid.direction ) );
             newArrow.depth = 4f;
 
             // With a single-entry arrowList, only this branch runs, so no drop cell is unmasked
@@ -707,11 +703,11 @@ public class TutorialCtrl : MonoBehaviour
 
     private Vector3[] GetTargetsPos( int2[] _targetLocs )
     {
-        Vector3[] temp = new Vector3[_targetLocs.Length];
-        for( int i = 0; i < temp.Length; ++i ) {
-            temp[i] = GameStage.inst.board.GridCenter( _targetLocs[i].x, _targetLocs[i].y );
+        Vector3[] targetsPos = new Vector3[_targetLocs.Length];
+        for( int i = 0; i < targetsPos.Length; ++i ) {
+            targetsPos[i] = GameStage.inst.board.GridCenter( _targetLocs[i].x, _targetLocs[i].y );
         }
-        return temp;
+        return targetsPos;
     }
 
     public void DragAndDropTick()
@@ -841,8 +837,7 @@ public class TutorialCtrl : MonoBehaviour
     {
         // A null _target throws here. The transforms come from SafeFind with paths taken from
         // tutorialInfo.
-        Vector3 pos = _target.position;
-        ShowPointArrow( pos );
+        ShowPointArrow( _target.position );
     }
 
     private void ShowPointArrow( Vector3 _pos )
