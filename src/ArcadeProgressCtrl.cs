@@ -117,8 +117,8 @@ public class ArcadeProgressCtrl : MonoBehaviour
 		}
 
 		if(isBarGlowing) {
-			float x = barGlowCurve.Step();
-			barGlow.color = new Color(1.0f, 1.0f, 1.0f, x);
+			float alpha = barGlowCurve.Step();
+			barGlow.color = new Color(1.0f, 1.0f, 1.0f, alpha);
 
 			if(barGlowCurve.IsTimeUp()) {
 				barGlow.enabled = false;

@@ -63,7 +63,7 @@ public class GameStagePoolMng : MonoBehaviour
 
 		// debugBlocks only exists when a debug prefab was assigned, so the same check guards it
 		// here and in Init.
-		if((bool)debugBlock)
+		if(debugBlock)
 		{
 			debugIdx = 0;
 			
@@ -152,7 +152,7 @@ public class GameStagePoolMng : MonoBehaviour
 		exGameUtility.InitFXPool<QuestGoalDisplay>(questGoalPool, effectLayer, outOfWorld);
 		exGameUtility.InitFXPool<LineClearFX>(lineClearFXPool, effectLayer, outOfWorld);
 
-		if((bool)debugBlock)
+		if(debugBlock)
 		{
 			// Fixed size of 100; GetDebugBlock has no bound check, so more than 100 requests in
 			// one debug frame index past the array.
@@ -230,10 +230,10 @@ public class GameStagePoolMng : MonoBehaviour
 
 	public exSprite SpawnArrow(Vector3 _position)
 	{
-		exSprite s = arrowPool.Request<exSprite>();
-		s.transform.position = _position;
+		exSprite newArrow = arrowPool.Request<exSprite>();
+		newArrow.transform.position = _position;
 
-		return s;
+		return newArrow;
 	}
 
 	public void DespawnArrow(exSprite _arrow)
@@ -244,44 +244,32 @@ public class GameStagePoolMng : MonoBehaviour
 	public exSimpleFX SpawnSimpleFX(Vector3 _position)
 	{
 		// Only x and y are passed on, so any z in _position is dropped.
-		exSimpleFX fx = simpleFXPool.Request<exSimpleFX>((Vector2)_position);
-		
-		return fx;
+		return simpleFXPool.Request<exSimpleFX>((Vector2)_position);
 	}
 
 	public ScoreDisplay SpawnScore(Vector3 _position)
 	{
-		ScoreDisplay score = scoreFXPool.Request<ScoreDisplay>((Vector2)_position);
-
-		return score;
+		return scoreFXPool.Request<ScoreDisplay>((Vector2)_position);
 	}
 
 	public QuestGoalDisplay SpawnQuestGoal(Vector3 _position)
 	{
-		QuestGoalDisplay questGoal = questGoalPool.Request<QuestGoalDisplay>((Vector2)_position);
-
-		return questGoal;
+		return questGoalPool.Request<QuestGoalDisplay>((Vector2)_position);
 	}
 
 	public SuperCoinFX SpawnSuperCoinFX(Vector3 _position)
 	{
-		SuperCoinFX superScore = superCoinFXPool.Request<SuperCoinFX>((Vector2)_position);
-		
-		return superScore;
+		return superCoinFXPool.Request<SuperCoinFX>((Vector2)_position);
 	}
 
 	public LineClearFX SpawnLineClearFX(Vector3 _position)
 	{
-		LineClearFX lineClear = lineClearFXPool.Request<LineClearFX>((Vector2)_position);
-		
-		return lineClear;
+		return lineClearFXPool.Request<LineClearFX>((Vector2)_position);
 	}
 
 	public MarkTargetFX SpawnMarkTargetFX(Vector3 _position)
 	{
-		MarkTargetFX fx = markTargetFXPool.Request<MarkTargetFX>((Vector2)_position);
-
-		return fx;
+		return markTargetFXPool.Request<MarkTargetFX>((Vector2)_position);
 	}
 
 	public void Despawn(MarkTargetFX _fx)

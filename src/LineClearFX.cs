@@ -135,16 +135,16 @@ public class LineClearFX : MonoBehaviour
         {
             // With the defaults the sweep runs from -400 at ratio 0 to 600 at ratio 1; Left
             // subtracts, so the same start reaches -1400.
-            float tmp = startingPosX + travelDistance * elapsedTimeRatio;
-            transform.position = new Vector3(tmp, transform.position.y, transform.position.z);
+            float posX = startingPosX + travelDistance * elapsedTimeRatio;
+            transform.position = new Vector3(posX, transform.position.y, transform.position.z);
             if (onStep != null)
                 onStep(row, elapsedTimeRatio, scoreMultiplier);
         }
         // 우에서 좌로
         else if (direction == Direction.Left)
         {
-            float tmp = startingPosX - travelDistance * elapsedTimeRatio;
-            transform.position = new Vector3(tmp, transform.position.y, transform.position.z);
+            float posX = startingPosX - travelDistance * elapsedTimeRatio;
+            transform.position = new Vector3(posX, transform.position.y, transform.position.z);
             if (onStep != null)
                 onStep(row, elapsedTimeRatio, scoreMultiplier);
         }
@@ -153,8 +153,8 @@ public class LineClearFX : MonoBehaviour
         {
             // The vertical sweep ignores SetPosAndDist and always goes from 530 down to -670 (530
             // - 1200).
-            float tmp = 530.0f - 1200.0f * elapsedTimeRatio;
-            transform.position = new Vector3(transform.position.x, tmp, transform.position.z);
+            float posY = 530.0f - 1200.0f * elapsedTimeRatio;
+            transform.position = new Vector3(transform.position.x, posY, transform.position.z);
             if (onStep != null)
                 onStep(col, elapsedTimeRatio, scoreMultiplier);
         }
