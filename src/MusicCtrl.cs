@@ -254,10 +254,10 @@ public class MusicCtrl : MonoBehaviour
 		clipInfo.volume = _vol;
 		clipInfo.clip = _clip;
 
-		int i = endIdx-1;
-		i = (i<0)? MAX_CLIPS-1: i;
+		int prevIdx = endIdx-1;
+		prevIdx = (prevIdx<0)? MAX_CLIPS-1: prevIdx;
 
-		ClipInfo prevInfo = clipInfoList[i];
+		ClipInfo prevInfo = clipInfoList[prevIdx];
 
 		// With the previous slot empty, or the last clip played out, this clip starts at once.
 		// Otherwise LateUpdate starts it when the earlier clip nears its end.

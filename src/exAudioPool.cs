@@ -36,8 +36,7 @@ public class exAudioPool
         idx = 0;
         for (int i = 0; i < size; ++i)
         {
-            AudioSource aud = audioSources[i];
-            aud.Stop();
+            audioSources[i].Stop();
         }
         frameCount = -1;
     }
@@ -72,7 +71,6 @@ public class exAudioPool
     {
         if (size == 0) return null;
         if (idx >= size) idx = 0;
-        AudioSource aud = audioSources[idx++];
-        return aud;
+        return audioSources[idx++];
     }
 }

@@ -16,8 +16,7 @@ public class exAutoPool<T> where T : class, new()
         data = new T[size];
         for (int i = 0; i < size; ++i)
         {
-            T obj = new T();
-            data[i] = obj;
+            data[i] = new T();
         }
         idx = 0;
     }

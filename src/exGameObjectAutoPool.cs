@@ -38,8 +38,7 @@ public class exGameObjectAutoPool
     {
         for (int i = 0; i < size; ++i)
         {
-            GameObject obj = data[i];
-            obj.SetActive(false);
+            data[i].SetActive(false);
         }
         idx = 0;
     }
@@ -50,8 +49,7 @@ public class exGameObjectAutoPool
         {
             GameObject obj = data[i];
             obj.SetActive(false);
-            T t = obj.GetComponent<T>();
-            t.enabled = false;
+            obj.GetComponent<T>().enabled = false;
         }
         idx = 0;
     }

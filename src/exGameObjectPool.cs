@@ -70,8 +70,7 @@ public class exGameObjectPool
             GameObject go = initData[i];;
             data[i] = go;
             go.SetActive(false);
-            T comp = go.GetComponent<T>();
-            comp.enabled = false;
+            go.GetComponent<T>().enabled = false;
         }
 
         idx = size - 1;

@@ -71,7 +71,7 @@ public class exGameUtility
     {
         using (MemoryStream stream = new MemoryStream())
         {
-            byte[] buffer = BitConverter.GetBytes(Convert.ToInt32(_ver));
+            byte[] buffer = BitConverter.GetBytes(_ver);
             stream.Write(buffer, 0, buffer.Length);
             stream.Seek(buffer.Length, SeekOrigin.Begin);
 
@@ -113,9 +113,7 @@ public class exGameUtility
 
     public static string EncryptByKey(string _key, string _toEncrypt)
     {
-        byte[] toEncryptArray = Encoding.UTF8.GetBytes(_toEncrypt);
-
-        return EncryptBytes(_key, toEncryptArray);
+        return EncryptBytes(_key, Encoding.UTF8.GetBytes(_toEncrypt));
     }
 
     public static string EncryptBytes(string _key, byte[] _toEncrypt)
@@ -141,9 +139,7 @@ public class exGameUtility
 
     public static string DecryptByKey(string _key, string _toDecrypt)
     {
-        var toEncryptArray = Convert.FromBase64String(_toDecrypt);
-
-        return DecryptBytes(_key, toEncryptArray);
+        return DecryptBytes(_key, Convert.FromBase64String(_toDecrypt));
     }
 
     public static string DecryptBytes(string _key, byte[] _toDecrypt)

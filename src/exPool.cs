@@ -27,8 +27,7 @@ public class exPool<T> where T : class, new()
 
         for(int i = 0; i < size; ++i)
         {
-            T item = new T();
-            initData[i] = item;
+            initData[i] = new T();
             data[i] = initData[i];
         }
 

@@ -11,7 +11,7 @@ public struct exTimer
 
     bool started;
     bool firstFrame;
-    float frames;
+    float duration;
     float counter;
 
     /// <summary>
@@ -22,7 +22,7 @@ public struct exTimer
         started = true;
         firstFrame = false;
         counter = 0;
-        frames = _duration;
+        duration = _duration;
     }
 
     /// <summary>
@@ -69,6 +69,6 @@ public struct exTimer
 
     public bool TimesUp()
     {
-        return counter >= frames;
+        return counter >= duration;
     }
 }
