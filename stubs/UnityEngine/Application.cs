@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
-        public int priority;
     }
 
     public static class Application
@@ -41,8 +39,6 @@ namespace UnityEngine
             Engine.LoadScene(levelName);
             return new AsyncOperation { isDone = true, progress = 1f };
         }
-
-        public static void LoadLevel(string levelName) { Engine.LoadScene(levelName); }
 
         public static void Quit()
         {

@@ -8,8 +8,6 @@ namespace UnityEngine
         /// <summary>Seconds; a blank clip lasts 1 s.</summary>
         public float length = 1f;
 
-        public int frequency { get { return sampleRate; } }
-        public int channels { get { return 2; } }
         public int samples { get { return (int)(length * sampleRate); } }
     }
 
@@ -17,12 +15,10 @@ namespace UnityEngine
     {
         AudioClip clipValue;
         bool playing;
-        bool paused;
         double position;        // seconds into the clip
         double delay;           // seconds before a Play(delay) starts
 
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
         public bool mute;
         public bool playOnAwake = true;
@@ -30,10 +26,10 @@ namespace UnityEngine
         public AudioClip clip
         {
             get { return clipValue; }
-            set { if (!ReferenceEquals(clipValue, value)) { clipValue = value; playing = paused = false; position = delay = 0; } }
+            set { if (!ReferenceEquals(clipValue, value)) { clipValue = value; playing = false; position = delay = 0; } }
         }
 
-        public bool isPlaying { get { return playing && !paused; } }
+        public bool isPlaying { get { return playing; } }
 
         public float time
         {
@@ -53,15 +49,12 @@ namespace UnityEngine
         public void Play(ulong delay)
         {
             if (clipValue == null) return;
-            if (!paused && playing) position = 0;
-            paused = false;
+            if (playing) position = 0;
             playing = true;
             this.delay = delay / (double)AudioClip.sampleRate;
         }
 
-        public void Stop() { playing = paused = false; position = delay = 0; }
-
-        public void Pause() { if (playing) paused = true; }
+        public void Stop() { playing = false; position = delay = 0; }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         /// <summary>A one-shot leaves no state (isPlaying is about the clip only).</summary>
@@ -69,9 +62,9 @@ namespace UnityEngine
 
         internal void Advance(double dt)
         {
-            if (!playing || paused || clipValue == null) return;
+            if (!playing || clipValue == null) return;
             if (delay > 0) { delay -= dt; if (delay >= 0) return; dt = -delay; delay = 0; }
-            position += dt * pitch;
+            position += dt;
             double len = clipValue.length;
             if (position < len) return;
             if (loop && len > 0) position %= len;

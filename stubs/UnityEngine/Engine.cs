@@ -131,7 +131,6 @@ namespace UnityEngine
             pendingDestroys.Clear();
             Time.frameCount = 0;
             Time.timeD = 0;
-            Time.scale = 1f;
             Input.Clear();
             PlayerPrefs.Reload();
             Resources.ClearCaches();

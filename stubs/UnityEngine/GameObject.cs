@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool isAsset;          // made by a prefab builder: a template, outside the scene
         readonly Transform trans;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, null) { }
 
         public GameObject(string name, params Type[] components)
@@ -29,7 +27,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return trans; } }
-        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return activeFlag; } }
 
@@ -124,11 +121,6 @@ namespace UnityEngine
                 if (!c.destroyed && c is MonoBehaviour && Engine.CallMessage(c, methodName, value, true)) found = true;
             if (!found) Debug.LogWarning("SendMessage " + methodName + " has no receiver on " + name);
         }
-
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         /// <summary>"/a/b" starts at a root named a; "a/b" at any object named a. Active objects only.</summary>
         public static GameObject Find(string path)

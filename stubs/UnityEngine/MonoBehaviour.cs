@@ -37,8 +37,6 @@ namespace UnityEngine
 
         /// <summary>Nothing in src calls Invoke; there is nothing to cancel.</summary>
         public void CancelInvoke() { }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

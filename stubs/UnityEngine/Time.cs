@@ -6,13 +6,10 @@ namespace UnityEngine
         public const float frameLength = 1f / 60f;
 
         internal static double timeD;
-        internal static float scale = 1f;
 
-        public static float deltaTime { get { return frameLength * scale; } }
-        public static float smoothDeltaTime { get { return frameLength * scale; } }
-        public static float unscaledDeltaTime { get { return frameLength; } }
+        public static float deltaTime { get { return frameLength; } }
+        public static float smoothDeltaTime { get { return frameLength; } }
         public static float time { get { return (float)timeD; } }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get { return scale; } set { scale = value < 0f ? 0f : value; } }
     }
 }

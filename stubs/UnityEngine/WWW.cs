@@ -12,7 +12,6 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int value) { AddField(fieldName, value.ToString()); }
     }
 
     public class WWW : IDisposable
@@ -21,15 +20,11 @@ namespace UnityEngine
 
         volatile bool finished;
         byte[] data;
-        string errorText;
-
-        public string url { get; private set; }
 
         public WWW(string url) : this(url, (WWWForm)null) { }
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             // Requests go to the host named by the setting GAME_WWW_HOST, this machine by default:
             // no run calls the fixed address a script names.
             Uri target = new UriBuilder(url) { Host = Environment.GetEnvironmentVariable("GAME_WWW_HOST") ?? "127.0.0.1" }.Uri;
@@ -41,11 +36,9 @@ namespace UnityEngine
                         ? await client.GetAsync(target)
                         : await client.PostAsync(target, new FormUrlEncodedContent(form.fields));
                     data = await response.Content.ReadAsByteArrayAsync();
-                    if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    errorText = e.Message;
                     data = new byte[0];
                 }
                 finally { finished = true; }
@@ -53,8 +46,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return finished; } }
-        public float progress { get { return finished ? 1f : 0f; } }
-        public string error { get { return finished ? errorText : null; } }
         public byte[] bytes { get { return finished ? data : new byte[0]; } }
         public string text { get { return finished && data != null ? Encoding.UTF8.GetString(data) : ""; } }
 

@@ -2,9 +2,4 @@
 public class exSpriteFont : exSpriteBase
 {
     public string text = "";
-
-    /// True when the font is enabled and its object is active in the hierarchy.
-    public bool visible {
-        get { return enabled && gameObject != null && gameObject.activeInHierarchy; }
-    }
 }
