@@ -100,10 +100,10 @@ public class BtnQuestSel : MonoBehaviour {
 	}
 
 	public void UpdateRewardIcon() {
-		int trigger = Game.unlockProgress.GetRewardIndexByQuestID(info.levelID);
+		int rewardIndex = Game.unlockProgress.GetRewardIndexByQuestID(info.levelID);
 		// A quest with no reward (-1), or one whose reward index is below rewardToGiveIndex, hides
 		// the reward text.
-		if (trigger == -1 || trigger < Game.playerProfile.rewardToGiveIndex) {
+		if (rewardIndex == -1 || rewardIndex < Game.playerProfile.rewardToGiveIndex) {
 			rewardTxt.gameObject.SetActive(false);
 		}
 	}

@@ -79,9 +79,9 @@ public class DifficultyPanelCtrl : MonoBehaviour {
 	}
 
 	private void AddEntry(int _headStartIdx) {
-		GameObject obj = Instantiate(difficultyEntryPrefab) as GameObject;
-		DifficultyEntry entry = obj.GetComponent<DifficultyEntry>();
-		exUIControl uiControl = obj.GetComponentInChildren<exUIControl>();
+		GameObject entryObj = Instantiate(difficultyEntryPrefab) as GameObject;
+		DifficultyEntry entry = entryObj.GetComponent<DifficultyEntry>();
+		exUIControl uiControl = entryObj.GetComponentInChildren<exUIControl>();
 		entry.Init(this, _headStartIdx);
 
 		elementList.Add(entry);
@@ -91,7 +91,7 @@ public class DifficultyPanelCtrl : MonoBehaviour {
 		entry.transform.parent = responsiveAnchor;
 		entry.transform.localPosition = new Vector3(0.0f, y, entry.transform.position.z);
 		GetComponent<exUIPanel>().AddChild(uiControl);
-		MainMenuStage.inst.uiLayer.Add(obj);
+		MainMenuStage.inst.uiLayer.Add(entryObj);
 
 		elementCount++;
 	}

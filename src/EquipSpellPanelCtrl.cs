@@ -118,8 +118,7 @@ public class EquipSpellPanelCtrl : MonoBehaviour {
 	
 	private void ClearSpells(){
 		for(int i=0;i<spellList.Count;i++){
-			GameObject entry = spellList[i];
-			Destroy(entry);
+			Destroy(spellList[i]);
 		}
 		spellList.Clear();
 		spellCount = 0;
@@ -136,17 +135,17 @@ public class EquipSpellPanelCtrl : MonoBehaviour {
 		int type = (int) _info.type;
 		int price = Game.GetSpellPrice(type);
 		int usagePerBuy = _info.usagePerBuy;
-		bool r = false;
+		bool success = false;
 		if(Game.SpendGold(price)){
 			MainMenuStageAudioMng.inst.PlayPay();
 			Game.AddSpellUsage(type,usagePerBuy);
-			r = true;
+			success = true;
 		}else{
-			r = false;
+			success = false;
 			MainMenuStage.inst.ui.warningCtrl.Refresh(WarningPanelCtrl.WarningType.NotEnoughGold,CurrencyType.Gold);
 			MainMenuStage.inst.ui.GoTo(MainMenuStageUI.PanelType.Warning);
 		}
-		return r;
+		return success;
 	}
 	
 	private void OnConfirm(exUIEvent _event){

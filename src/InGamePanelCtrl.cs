@@ -104,16 +104,16 @@ public class InGamePanelCtrl: MonoBehaviour {
             scoreTimer += Time.deltaTime;
 
             // The count-up always takes one second, whatever the size of the score change.
-            float delta = scoreTimer / 1.0f;
-            if (delta >= 1)
+            float ratio = scoreTimer / 1.0f;
+            if (ratio >= 1)
             {
-                delta = 1f;
+                ratio = 1f;
                 updateScore = false;
             }
 
-            // Truncating to int means the shown score stays below the target until delta reaches
+            // Truncating to int means the shown score stays below the target until ratio reaches
             // exactly 1 on the last frame.
-            curScore = (int) Mathf.Lerp((float)srcScore, (float)destScore, delta);
+            curScore = (int) Mathf.Lerp(srcScore, destScore, ratio);
             SetScore(curScore);
 
         }

@@ -145,8 +145,7 @@ public class LeaderboardPanelCtrl : MonoBehaviour
 		StartCoroutine("HideLeaderboardConnecting_CO");
 		
 		ClearEntries();
-		int c = _users.Count;
-		for (int i = 0; i < c; i++) 
+		for (int i = 0; i < _users.Count; i++) 
 		{
 			KTUser user = (KTUser)_users[i];
 			// Ranks are zero-based here; AddEntry shows rank+1, so offset 0 and index 0 display as

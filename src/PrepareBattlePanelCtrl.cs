@@ -106,8 +106,8 @@ public class PrepareBattlePanelCtrl : MonoBehaviour
 	void InitHeroEntries()
 	{
 		heroCount = 0;
-		// Five entries, for hero ids 0 to 4.
-		for(int i=0; i<5; i++)
+		// One entry per hero id.
+		for(int i=0; i<(int)Hero.MAX_COUNT; i++)
 		{
 			AddHero((Hero)i);
 		}
@@ -126,7 +126,7 @@ public class PrepareBattlePanelCtrl : MonoBehaviour
 		exUIControl entryControl = go.GetComponent<exUIControl>();
 		
 		float itemHeight = entryControl.height;
-		float contentHeight = 0-heroCount*itemHeight
+		float entryY = 0-heroCount*itemHeight
 			-itemHeight/2;
 		
 		// The row pitch is the item height plus 5, and it sizes the hero content area.
@@ -134,7 +134,7 @@ public class PrepareBattlePanelCtrl : MonoBehaviour
 		
        	/* Reposition the center */
        	entry.transform.parent = scrollView.contentAnchor.transform;
-		entry.transform.localPosition = new Vector3(0, contentHeight, entry.transform.position.z);
+		entry.transform.localPosition = new Vector3(0, entryY, entry.transform.position.z);
 
         /* Hook up all of the entry widgets to the UI management */
 		clipping.Add(go);
@@ -236,14 +236,14 @@ public class PrepareBattlePanelCtrl : MonoBehaviour
 		float itemHeight = entryControl.height+10;
 		// Rows start 30 below the top with a pitch of height plus 10: with height 90, row 0 sits
 		// at -30-50 = -80.
-		float contentHeight = -30-upgradeCount*itemHeight
+		float entryY = -30-upgradeCount*itemHeight
 			-itemHeight/2;
 		
 		upgradeHeight = itemHeight;
 		
        	/* Reposition the center */
        	entry.transform.parent = scrollView.contentAnchor.transform;
-		entry.transform.localPosition = new Vector3(0, contentHeight, entry.transform.position.z);
+		entry.transform.localPosition = new Vector3(0, entryY, entry.transform.position.z);
 
 		/* Hook the widget to the clipping system */
 		clipping.Add(go);
@@ -298,7 +298,7 @@ public class PrepareBattlePanelCtrl : MonoBehaviour
 	{
 		HeroEntry entry = Game.GetHeroEntry((int)_hero);
 		int price = entry.unlockPrice;
-		CurrencyType cType = (CurrencyType)entry.currencyType;
+		CurrencyType cType = entry.currencyType;
 		if(cType == CurrencyType.Gold)
 		{
 			if(Game.SpendGold(price))

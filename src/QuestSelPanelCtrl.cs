@@ -124,8 +124,7 @@ public class QuestSelPanelCtrl : MonoBehaviour {
 		BtnQuestSel btnQuest = btn.GetComponent<BtnQuestSel>();
 		exUIControl control = btn.GetComponent<exUIControl>();
 			
-		bool blocked = _blocked;
-		btnQuest.Init(_info, blocked);
+		btnQuest.Init(_info, _blocked);
 
 		Vector2 btnSize = new Vector2(control.width, control.height);
 		btnQuest.transform.parent = scrollView.contentAnchor.transform;
@@ -144,9 +143,7 @@ public class QuestSelPanelCtrl : MonoBehaviour {
 	}
 
 	bool AddBlocker(int _index) {
-		QuestBlocker qb = blockers[_index];
-		bool locked = qb.Init(_index);
-		return locked;
+		return blockers[_index].Init(_index);
 	}
 
 	void UpdateLevelReward() {

@@ -25,17 +25,17 @@ public class StatusPanelCtrl : MonoBehaviour {
 		
 		
 		if(Game.playerProfile.energy < Game.MaxEnergy) {
-            TimeSpan timeSpan = DateTime.Now-new DateTime(Game.playerProfile.energyCheckTime);
-			TimeSpan t = new TimeSpan(0);
+            TimeSpan elapsed = DateTime.Now-new DateTime(Game.playerProfile.energyCheckTime);
+			TimeSpan timeLeft = new TimeSpan(0);
 			
-            if(timeSpan >= Game.recoverTimePerEnergy) {
+            if(elapsed >= Game.recoverTimePerEnergy) {
                 Game.CheckEnergy();
-				t = Game.recoverTimePerEnergy;
+				timeLeft = Game.recoverTimePerEnergy;
             } else {
-				t = Game.recoverTimePerEnergy - timeSpan;
+				timeLeft = Game.recoverTimePerEnergy - elapsed;
 			}
             
-			txtEnergyTimer.text = string.Format("{0}:{1}", t.Minutes.ToString("#0"), t.Seconds.ToString("00"));
+			txtEnergyTimer.text = string.Format("{0}:{1}", timeLeft.Minutes.ToString("#0"), timeLeft.Seconds.ToString("00"));
         } else {
 			txtEnergyTimer.text = "MAX";
 		}

@@ -10,16 +10,14 @@ public class UnlockNoticePanelCtrl : MonoBehaviour {
 	public void Init() {
 		// Each child sprite is registered with the color controller so that fades tint the whole
 		// panel.
-		exSpriteColorController scc = GetComponent<exSpriteColorController>();
-		if (scc)
-			scc.RegisterAllChildren();
+		exSpriteColorController colorCtrl = GetComponent<exSpriteColorController>();
+		if (colorCtrl)
+			colorCtrl.RegisterAllChildren();
 		exUIPanel panel = GetComponent<exUIPanel>();
 		if (panel) {
 			panel.AddEventListener("onFadeIn", delegate(exUIEvent _event) {
-				exUIRatioEvent e = _event as exUIRatioEvent;
 			});
 			panel.AddEventListener("onFadeOut", delegate(exUIEvent _event) {
-				exUIRatioEvent e = _event as exUIRatioEvent;
 			});
 			panel.AddEventListener("onStartFadeIn", delegate(exUIEvent _event) {
 				// The hidden panel sits at x 2000 until the fade starts. Page metrics run from the

@@ -100,27 +100,27 @@ public class UpgradePanelCtrl : MonoBehaviour {
 	}
 
 	void AddUpgrade(UpgradeInfo _info) {
-		GameObject g = Instantiate(upgradeEntryPrefab) as GameObject;
-		UpgradeEntry ue = g.GetComponent<UpgradeEntry>();
-		exUIControl c = g.GetComponent<exUIControl>();
-		ue.Init(_info);
+		GameObject go = Instantiate(upgradeEntryPrefab) as GameObject;
+		UpgradeEntry entry = go.GetComponent<UpgradeEntry>();
+		exUIControl entryControl = go.GetComponent<exUIControl>();
+		entry.Init(_info);
 
-		float height = c.height+10;
-		// Rows start 30 below the top and are centred in their slot. With c.height 100, height is
-		// 110, so the first row is at -85 and the second at -195.
+		float height = entryControl.height+10;
+		// Rows start 30 below the top and are centred in their slot. With entryControl.height 100,
+		// height is 110, so the first row is at -85 and the second at -195.
 		float y = -30 - upgradeCount * height - height/2;
 		upgradeHeight = height;
 
-		ue.transform.parent = scrollView.contentAnchor.transform;
-		ue.transform.localPosition = new Vector3(0, y, ue.transform.position.z);
+		entry.transform.parent = scrollView.contentAnchor.transform;
+		entry.transform.localPosition = new Vector3(0, y, entry.transform.position.z);
 
-		clipping.Add(g);
-		scrollView.AddChild(c);
+		clipping.Add(go);
+		scrollView.AddChild(entryControl);
 
-        exUIMng.FindAndAddChild(c);
+        exUIMng.FindAndAddChild(entryControl);
 
-        MainMenuStage.inst.uiLayer.Add(g);
-        upgradeList.Add(g);
+        MainMenuStage.inst.uiLayer.Add(go);
+        upgradeList.Add(go);
 
 		upgradeCount++;
 	}
@@ -145,15 +145,15 @@ public class UpgradePanelCtrl : MonoBehaviour {
 	}
 
     public int GetNotificationNum() {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < upgradeList.Count; i++) {
-            UpgradeEntry temp = upgradeList[i].GetComponent<UpgradeEntry>();
-            if (temp.CanAffordUpgrade()) {
-                num++;
+            UpgradeEntry entry = upgradeList[i].GetComponent<UpgradeEntry>();
+            if (entry.CanAffordUpgrade()) {
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
 	void OnBack(exUIEvent _event) {
