@@ -22,14 +22,12 @@ public class QuestMenuInfo : ScriptableObject
     public string MakeGoalDesc(GoalType _goal, int _amount)
     {
         // goalTypeDescStr is indexed by the GoalType value, so its order must match the enum.
-        string desc = goalTypeDescStr[(int)_goal].Replace("[n]", _amount.ToString());
-        return desc;
+        return goalTypeDescStr[(int)_goal].Replace("[n]", _amount.ToString());
     }
 
     public string MakeLimitDesc(TickType _tickType, int _amount)
     {
         // tickTypeDesc is indexed by the TickType value, so its order must match the enum.
-        string desc = tickTypeDesc[(int)_tickType].Replace("[n]", _amount.ToString());
-        return desc;
+        return tickTypeDesc[(int)_tickType].Replace("[n]", _amount.ToString());
     }
 }

@@ -63,8 +63,7 @@ public class WarningPanelCtrl : MonoBehaviour {
 		downloadUrl = _url;
 		// The content comes from the stored type, so Refresh(NewGameVersion) must run first. The
 		// version number replaces "[n]".
-		string content = strContent[(int)type].Replace("[n]", _versionNumber);
-		txtContent.text = content;
+		txtContent.text = strContent[(int)type].Replace("[n]", _versionNumber);
 		
 		btnIgnore.SetActive(true);
 	}
