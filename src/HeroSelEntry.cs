@@ -68,8 +68,8 @@ public class HeroSelEntry : MonoBehaviour {
 	/// </summary>
 	private void ChangeHero(int _newHeroID){
 		if(_newHeroID<0){
-			_newHeroID = 4;
-		}else if(_newHeroID>=5){
+			_newHeroID = (int)Hero.MAX_COUNT - 1;
+		}else if(_newHeroID>=(int)Hero.MAX_COUNT){
 			_newHeroID = 0;
 		}
 		

@@ -31,7 +31,7 @@ public class InGameBuyPanelCtrl : MonoBehaviour
 		int revivePrice = GameStage.inst.reviveCtrl.GetRevivePrice();
 		// Picks the first of packs 1 to 4 that covers the revive; if none does, pack 4 stays
 		// selected.
-		for(int i = 1; i <= 4; i++) {
+		for(int i = (int)Purchase.SmallDiamond; i <= (int)Purchase.MegaDiamond; i++) {
 			purchaseInfo = Game.GetPurchaseInfo(i);
 			if(purchaseInfo.amount + purchaseInfo.giftAmount + Game.playerProfile.diamond >= revivePrice) {
 				break;

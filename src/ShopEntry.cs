@@ -23,7 +23,6 @@ public class ShopEntry : MonoBehaviour {
 	public void Init(int _purchaseID) {
 		purchaseInfo = Game.GetPurchaseInfo(_purchaseID);
 
-		string productIdentifier = purchaseInfo.productIdentifier;
 		// Price is the currency text with the number appended, with no formatting of its own.
 		price.text = currencyTxt + purchaseInfo.price.ToString();
 
@@ -37,7 +36,7 @@ public class ShopEntry : MonoBehaviour {
 
 			currencyIcon.enabled = true;
 			// Purchase IDs up to 4 show the diamond icon, and all higher IDs show gold.
-			if(_purchaseID <= 4)
+			if(_purchaseID <= (int)Purchase.MegaDiamond)
 				currencyIcon.textureInfo = diamondTI;
 			else
 				currencyIcon.textureInfo = goldTI;

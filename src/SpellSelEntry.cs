@@ -30,7 +30,7 @@ public class SpellSelEntry : MonoBehaviour {
 		spellID = _spellID;
 		
 		// Spell ID 0 marks an empty slot, which is hidden and keeps no spellInfo.
-		if(_spellID == 0) {
+		if(_spellID == (int)SpellType.empty) {
 			gameObject.SetActive(false);
 			return;
 		}

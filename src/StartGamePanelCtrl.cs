@@ -215,8 +215,8 @@ public class StartGamePanelCtrl : MonoBehaviour {
 	}
 
     public void OnUnlockHero(int _heroID) {
-        // Hero 1 is obtained through the starter pack offer instead of the confirm dialog.
-        if(_heroID == 1) {
+        // Eira is obtained through the starter pack offer instead of the confirm dialog.
+        if(_heroID == (int)Hero.Eira) {
             GiftPack pack = Game.GetGiftPack(Purchase.StarterPack);
             MainMenuStage.inst.ui.giftBuyCtrl.Refresh(pack);
             MainMenuStage.inst.ui.giftBuyCtrl.backToPanel = MainMenuStageUI.PanelType.Prepare;

@@ -142,7 +142,7 @@ public class WinPanelCtrl : MonoBehaviour {
 	/// rating and the gold, and it grants the gold at once, not when the count-up ends.
 	/// </summary>
 	private void PrepareOpen() {
-		if ((int)levelInfo.tickType == 0) {	// time
+		if (levelInfo.tickType == TickType.Time) {
 			if (levelInfo.goalType == GoalType.Survival) {
 				remainTitle.enabled = false;
 				remainNum.enabled = false;
