@@ -225,7 +225,7 @@ public class Board : MonoBehaviour
         }
 
         gridMng.Reset();
-        foreach (Grid grid in gridMng.GetCurrentGridMng())
+        foreach (Grid grid in gridMng.GetGrids())
         {
             grid.SetAttr(GridAttr.None);
             grid.dirty = false;
@@ -379,7 +379,7 @@ public class Board : MonoBehaviour
     /// </summary>
     public void Tick()
     {
-        Grid[,] grids = gridMng.GetCurrentGridMng();
+        Grid[,] grids = gridMng.GetGrids();
 
         // 1. forget last frame's pushes; owners are kept so the logic sees them
         foreach (Grid grid in grids)
@@ -794,7 +794,7 @@ public class Board : MonoBehaviour
 
     public void ClearAllDirtyGrids()
     {
-        foreach (Grid grid in gridMng.GetCurrentGridMng())
+        foreach (Grid grid in gridMng.GetGrids())
         {
             grid.dirty = false;
         }
@@ -1525,7 +1525,7 @@ public class Board : MonoBehaviour
         dragItem = null;
         curDragItem_ = null;
 
-        foreach (Grid grid in gridMng.GetCurrentGridMng())
+        foreach (Grid grid in gridMng.GetGrids())
         {
             grid.Reset();
             grid.dirty = false;

@@ -13,7 +13,6 @@ public class GoalAnnounce : MonoBehaviour
 		} else {
 			goalIcon.enabled = false;
 			
-			ArcadeStage stage = GameStage.inst as ArcadeStage;
 			int currentArcadeLevel = 0;
 			if(Game.playerProfile.continueInfo != null) {
 				currentArcadeLevel = Game.playerProfile.continueInfo.curLevel;

@@ -50,7 +50,7 @@ public class GridMng
 		}
 	}
 	
-	public Grid[,] GetCurrentGridMng()
+	public Grid[,] GetGrids()
 	{
 		return grids;
 	}
