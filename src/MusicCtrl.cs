@@ -108,7 +108,7 @@ public class MusicCtrl : MonoBehaviour
 		}
 
 		// 予約されているクリップがあるかどうかチェック
-		if (!(curIdx == prevEndIdx)) {
+		if (curIdx != prevEndIdx) {
 
 			int remain = curMusicPlayer.clip.samples - curMusicPlayer.timeSamples;//再生の残り時間
 

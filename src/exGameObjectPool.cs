@@ -67,7 +67,7 @@ public class exGameObjectPool
     {
         for(int i = 0; i < size; ++i)
         {
-            GameObject go = initData[i];;
+            GameObject go = initData[i];
             data[i] = go;
             go.SetActive(false);
             go.GetComponent<T>().enabled = false;
